@@ -186,7 +186,7 @@ namespace PowerCam
         }
     }
 
-    public class frmVolMsg : System.Windows.Forms.Form
+    public class frmVolSetting : System.Windows.Forms.Form
     {
         private System.ComponentModel.IContainer components;
 
@@ -202,6 +202,24 @@ namespace PowerCam
         private Panel panelVolume;
         private frmMsgBox _frmMsgBoxObj;
         VolumeBar _volBar;
+        private bool m_bNoAudioDevice = false;
+
+        /// <summary>
+        /// Before recording: while the low-volume check is on (its "don't prompt" box turns it
+        /// off) the dialog is shown. Cancel when it found no audio device, so recording stops;
+        /// otherwise OK (its only button closes it, whatever its DialogResult says).
+        /// </summary>
+        public static DialogResult CheckAndShowEx()
+        {
+            if (FsRegistry.GetSetting("configure", "chkLowVolDetect", "1") != "1")
+                return DialogResult.OK;
+
+            using (frmVolSetting frmVolSettingObj = new frmVolSetting())
+            {
+                frmVolSettingObj.ShowDialog();
+                return frmVolSettingObj.m_bNoAudioDevice ? DialogResult.Cancel : DialogResult.OK;
+            }
+        }
 
 
         protected override void Dispose(bool disposing)
@@ -354,7 +372,7 @@ namespace PowerCam
             this.ResumeLayout(false);
 
         }
-        public frmVolMsg()
+        public frmVolSetting()
         {
             InitializeComponent();
             Lang.FormCultureLanguage(this);
@@ -412,6 +430,7 @@ namespace PowerCam
 
                 if (status == -1)
                 {
+                    m_bNoAudioDevice = true;
                     MessageBox.Show(Lang.GetResource("frmConfig", "msgNoAudio", ""), Global.MsgTitle);
                     this.Close();
                     return;

@@ -370,7 +370,7 @@ namespace PowerCam
                 s2 = Register.ReadRegINI("DateP5");
                 if (s2 == "")
                 {
-                    if (System.IO.Directory.Exists(GetRegINIPath()))
+                    if (System.IO.File.Exists(GetRegINIPath()))
                     {
                         // Backdated by 100 days so the result is past the 90-day limit and
                         // CheckExpireDate returns -2.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using NoteEditEngine.Notes;
-using NoteEditEngine.NoteEditApi;
+// using NoteEditEngine.NoteEditApi;
 
 namespace PowerCam
 {
@@ -23,7 +23,7 @@ namespace PowerCam
 		/// Zero-length by default, so a step with no chroma-key change yields an empty array.
 		/// </summary>
 		public NoteEditEngine.NoteEditApi.ChromaKeyInfo[] m_arrayChromaKeyInfo = new NoteEditEngine.NoteEditApi.ChromaKeyInfo[0];
-		public CSegment					m_removeSegment = null;
+		public CSegment					m_removeSegment;
 		public string					m_ThemeID;
 		public List<CNoteObject>		m_listThemeNoteModified = new List<CNoteObject>();
 		public int						m_nChromaKeyColorSpaceType;

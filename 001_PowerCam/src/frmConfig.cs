@@ -1588,7 +1588,7 @@ namespace PowerCam
                 for (int i = cmbVideoSize.Items.Count - 1; i >= 0; i--)
                 {
                     int cx = 0, cy = 0;
-                    if (Global.ParseResolution(cmbVideoSize.Items[i].ToString(), ref cx, ref cy))
+                    if (ProjectFsp.GetResolution(cmbVideoSize.Items[i].ToString(), ref cx, ref cy))
                     {
                         if (cx <= 640)
                         {
@@ -1790,7 +1790,7 @@ namespace PowerCam
             int vidWidth = 0;
             int vidHeight = 0;
             {
-                Global.ParseResolution(_curVideoSize, ref vidWidth, ref vidHeight);
+                ProjectFsp.GetResolution(_curVideoSize, ref vidWidth, ref vidHeight);
             }
             
             // Fits the video's aspect ratio inside the original preview bounds.

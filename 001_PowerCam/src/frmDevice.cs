@@ -785,7 +785,7 @@ namespace PowerCam
 
             int nW = 0;
             int nH = 0;
-            Global.ParseResolution(_curVideoSize, ref nW, ref nH);
+            ProjectFsp.GetResolution(_curVideoSize, ref nW, ref nH);
 
             // The preview is hidden while the device binds to its handle and resized to fit the
             // chosen resolution inside picVideo. Its visibility is restored afterwards.
@@ -1293,7 +1293,7 @@ namespace PowerCam
                 {
                     int nWidth = 0;
                     int nHeight = 0;
-                    if (Global.ParseResolution(cmbVideoSize.Items[i].ToString(), ref nWidth, ref nHeight))
+                    if (ProjectFsp.GetResolution(cmbVideoSize.Items[i].ToString(), ref nWidth, ref nHeight))
                     {
                         if (nWidth <= 640)
                         {

@@ -1,0 +1,100 @@
+/* Stand-in for the user32.dll entry points the code calls. There is no Windows
+ * window manager here: window styles, positions, regions and messages are plain
+ * no-ops, other programs' windows are never found (FindWindow, EnumWindows), and the
+ * system menu is absent. The keyboard hook keeps its procedures; keybd_event
+ * (how a host synthesizes a keystroke) passes the key through them as Windows does.
+ * The display has one mode, the X screen's size. */
+#include "common.h"
+#include <stddef.h>
+#include <string.h>
+
+typedef int (*HOOKPROC)(int code, int wParam, int lParam);
+#define MAXHOOK 8
+static HOOKPROC hooks[MAXHOOK];
+
+void *SetWindowsHookEx(int idHook, HOOKPROC proc, void *hInst, uint32_t threadId)
+{
+    for (int i = 0; i < MAXHOOK; i++)
+    {
+        if (!hooks[i])
+        {
+            hooks[i] = proc;
+            return (void *)(intptr_t)(0x100 + i);
+        }
+    }
+    return NULL;
+}
+
+int UnhookWindowsHookEx(void *h)
+{
+    intptr_t i = (intptr_t)h - 0x100;
+    if (i < 0 || i >= MAXHOOK || !hooks[i])
+        return 0;
+    hooks[i] = NULL;
+    return 1;
+}
+
+int CallNextHookEx(void *h, int code, int wParam, int lParam)
+{
+    return 0;
+}
+
+void keybd_event(uint8_t vk, uint8_t scan, uint32_t flags, uintptr_t extra)
+{
+    /* lParam: repeat 1, scan code, and for a release (KEYEVENTF_KEYUP) the previous-state
+     * and transition bits. A procedure returning nonzero swallows the key. */
+    int up = (flags & 2) != 0;
+    uint32_t lp = 1u | ((uint32_t)scan << 16) | (up ? 0xC0000000u : 0);
+    for (int i = 0; i < MAXHOOK; i++)
+        if (hooks[i] && hooks[i](0, vk, (int)lp) != 0)
+            break;
+}
+
+uint32_t GetWindowThreadProcessId(void *hWnd, uint32_t *pid)
+{
+    if (pid)
+        *pid = 0;
+    return 0;
+}
+
+void *FindWindow(const char *cls, const char *name) { return NULL; }
+typedef int (*ENUMPROC)(void *hWnd, int lParam);
+int EnumWindows(ENUMPROC proc, int lParam) { return 1; }
+void *GetForegroundWindow(void) { return NULL; }
+intptr_t SendMessage(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam) { return 0; }
+int PostMessage(void *hWnd, uint32_t msg, intptr_t wParam, intptr_t lParam) { return 1; }
+int GetWindowLong(void *hWnd, int idx) { return 0; }
+int SetWindowLong(void *hWnd, int idx, int v) { return 0; }
+int SetLayeredWindowAttributes(void *hWnd, uint32_t key, uint8_t alpha, uint32_t flags) { return 1; }
+int SetWindowPos(void *hWnd, void *after, int x, int y, int cx, int cy, uint32_t flags) { return 1; }
+int SetWindowRgn(void *hWnd, void *rgn, int redraw) { return 1; }
+int InvalidateRect(void *hWnd, void *rect, int erase) { return 1; }
+int UpdateWindow(void *hWnd) { return 1; }
+void *GetSystemMenu(void *hWnd, int revert) { return NULL; }
+int EnableMenuItem(void *menu, uint32_t id, uint32_t enable) { return -1; }
+
+/* The desktop and its device context, for GetDeviceCaps (gdi32). */
+int GetDesktopWindow(void) { return 0x10010; }
+int GetWindowDC(int hWnd) { return 0x20020; }
+int ReleaseDC(int hWnd, int hdc) { return 1; }
+void mouse_event(int64_t flags, int64_t dx, int64_t dy, int64_t buttons, int64_t extra) {}
+
+/* Mode 0 and the stored mode (ENUM_REGISTRY_SETTINGS, -2) are the screen's size;
+ * there are no other modes. DEVMODEW: dmBitsPerPel at 168, dmPelsWidth at 172,
+ * dmPelsHeight at 176, dmDisplayFrequency at 184. */
+int EnumDisplaySettingsW(const wchar16 *device, int mode, uint8_t *dm)
+{
+    int w, h;
+    uint32_t v[2];
+    if (mode != 0 && mode != -2 && mode != -1)
+        return 0;
+    screen_size(&w, &h);
+    v[0] = (uint32_t)w;
+    v[1] = (uint32_t)h;
+    memcpy(dm + 172, v, 8);
+    v[0] = 32;
+    memcpy(dm + 168, v, 4);
+    v[0] = 60;
+    memcpy(dm + 184, v, 4);
+    return 1;
+}
