@@ -35,9 +35,7 @@ namespace PowerCam
             // 
             // lMsg
             // 
-            this.lMsg.AutoSize = true;
             this.lMsg.Location = new System.Drawing.Point(12, 15);
-            this.lMsg.MaximumSize = new System.Drawing.Size(MSG_WIDTH, 0);
             this.lMsg.Name = "lMsg";
             this.lMsg.TabIndex = 0;
             // 
@@ -110,8 +108,10 @@ namespace PowerCam
             }
             else
             {
+                // Long lines wrap at MSG_WIDTH; the label grows to the wrapped height.
                 lMsg.Text = msg;
-                nTop = lMsg.Top + lMsg.PreferredSize.Height;
+                lMsg.Size = new Size(MSG_WIDTH, TextRenderer.MeasureText(msg ?? "", lMsg.Font, new Size(MSG_WIDTH, 0), TextFormatFlags.WordBreak).Height + 4);
+                nTop = lMsg.Bottom;
             }
             nTop += 15;
             if (bShowCheck)

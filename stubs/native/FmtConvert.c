@@ -84,7 +84,7 @@ static void *e7_work(void *p)
         }
         args a = {0};
         char *graph;
-        if (timeline_args(&a, s, n, dir, 0, segs_end(s, n), w & ~1, h & ~1, &graph) > 0)
+        if (timeline_args(&a, s, n, dir, 0, segs_end(s, n), w & ~1, h & ~1, NULL, &graph) > 0)
         {
             arg(&a, "-filter_complex");
             arg(&a, graph);

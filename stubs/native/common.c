@@ -3,7 +3,7 @@
 #include <errno.h>
 #include <fcntl.h>
 #include <signal.h>
-#include <spawn.h>
+#include <sys/prctl.h>
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -13,8 +13,6 @@
 #include <sys/stat.h>
 #include <sys/wait.h>
 #include <unistd.h>
-
-extern char **environ;
 
 static char *attr(const char *tag, const char *end, const char *name);
 
@@ -120,25 +118,27 @@ int empty(const char *s)
     return !s || !*s;
 }
 
+/* Starts a helper (ffmpeg, ffprobe): it ends with the thread that started it, so that
+ * no helper outlives the program whose work it does. */
 static pid_t spawn(char *const argv[], int *fd)
 {
-    posix_spawn_file_actions_t fa;
     int pfd[2] = {-1, -1};
-    pid_t pid;
-    posix_spawn_file_actions_init(&fa);
-    posix_spawn_file_actions_addopen(&fa, 0, "/dev/null", O_RDONLY, 0);
-    posix_spawn_file_actions_addopen(&fa, 2, "/dev/null", O_WRONLY, 0);
-    if (fd)
+    pid_t parent = getpid(), pid;
+    if (fd && pipe2(pfd, O_CLOEXEC) != 0)
+        return -1;
+    pid = fork();
+    if (pid == 0)
     {
-        if (pipe2(pfd, O_CLOEXEC) != 0)
-            return -1;
-        posix_spawn_file_actions_adddup2(&fa, pfd[1], 1);
+        int nul = open("/dev/null", O_RDWR);
+        dup2(nul, 0);
+        dup2(fd ? pfd[1] : nul, 1);
+        dup2(nul, 2);
+        prctl(PR_SET_PDEATHSIG, SIGTERM);
+        if (getppid() != parent)
+            _exit(127);
+        execvp(argv[0], argv);
+        _exit(127);
     }
-    else
-        posix_spawn_file_actions_addopen(&fa, 1, "/dev/null", O_WRONLY, 0);
-    if (posix_spawnp(&pid, argv[0], &fa, NULL, argv, environ) != 0)
-        pid = -1;
-    posix_spawn_file_actions_destroy(&fa);
     if (fd)
     {
         close(pfd[1]);
@@ -329,17 +329,6 @@ static int write_all(const char *file, const char *data, long size)
         return -1;
     int ok = fwrite(data, 1, size, f) == (size_t)size;
     return (fclose(f) == 0 && ok) ? 0 : -1;
-}
-
-int copy_file(const char *src, const char *dst)
-{
-    long n;
-    char *d = read_all(src, &n);
-    if (!d)
-        return -1;
-    int r = write_all(dst, d, n);
-    free(d);
-    return r;
 }
 
 int cont_load(const char *path, cont *c)
@@ -698,9 +687,9 @@ int fsp_segs(const char *xml, seg **out)
         s->begin = attr_int(p, e, "begin");
         s->end = attr_int(p, e, "end");
         s->in = attr_int(p, e, "in");
+        s->videoin = attr_int(p, e, "videoin");
         s->fs = attr(p, e, "fs");
-        if (!s->fs)
-            s->fs = strdup("");
+        s->video = attr(p, e, "video");
     }
     return n;
 }
@@ -722,7 +711,10 @@ int fsp_segs_file(const char *fsp, seg **out)
 void segs_free(seg *s, int n)
 {
     for (int i = 0; i < n; i++)
+    {
         free(s[i].fs);
+        free(s[i].video);
+    }
     free(s);
 }
 
@@ -761,52 +753,73 @@ void args_free(args *a)
     a->v[0] = NULL;
 }
 
-int timeline_args(args *a, const seg *s, int n, const char *dir, int b, int e, int w, int h,
-                  char **out)
+/* Appends formatted text to *s. */
+static void addf(char **s, const char *fmt, ...)
 {
-    char *graph = NULL, *cat = NULL;
-    int k = 0;
+    char *t = NULL, *o = NULL;
+    va_list ap;
+    va_start(ap, fmt);
+    if (vasprintf(&t, fmt, ap) >= 0 && asprintf(&o, "%s%s", *s ? *s : "", t) >= 0)
+    {
+        free(*s);
+        *s = o;
+    }
+    free(t);
+    va_end(ap);
+}
+
+static void add_input(args *a, const char *dir, const char *name, int ss, int t)
+{
+    char *file = apath(name);
+    arg(a, "-ss");
+    argf(a, "%.3f", ss / 1000.0);
+    arg(a, "-t");
+    argf(a, "%.3f", t / 1000.0);
+    arg(a, "-i");
+    if (file[0] == '/')
+        arg(a, file);
+    else
+        argf(a, "%s/%s", dir, file);
+    free(file);
+}
+
+int timeline_args(args *a, const seg *s, int n, const char *dir, int b, int e, int w, int h,
+                  const int *area, char **out)
+{
+    char *g = NULL, *c = NULL;
+    int k = 0, in = 0;
     for (int i = 0; i < n; i++)
     {
         int from = s[i].begin > b ? s[i].begin : b, to = s[i].end < e ? s[i].end : e;
         if (to <= from || empty(s[i].fs))
             continue;
-        char *file = apath(s[i].fs), *g;
-        arg(a, "-ss");
-        argf(a, "%.3f", (s[i].in + from - s[i].begin) / 1000.0);
-        arg(a, "-t");
-        argf(a, "%.3f", (to - from) / 1000.0);
-        arg(a, "-i");
-        if (file[0] == '/')
-            arg(a, file);
-        else
-            argf(a, "%s/%s", dir, file);
-        free(file);
+        int fs = in++;
+        add_input(a, dir, s[i].fs, s[i].in + from - s[i].begin, to - from);
         if (w > 0)
-            g = NULL, asprintf(&g, "%s[%d:v]scale=%d:%d:force_original_aspect_ratio=decrease,"
-                                   "pad=%d:%d:(ow-iw)/2:(oh-ih)/2,setsar=1,fps=15[v%d];",
-                               graph ? graph : "", k, w, h, w, h, k);
-        else
-            g = graph ? strdup(graph) : strdup("");
-        free(graph);
-        graph = NULL;
-        asprintf(&graph, "%s[%d:a]aresample=48000,aformat=channel_layouts=stereo[a%d];", g, k, k);
-        free(g);
-        g = cat;
-        cat = NULL;
-        if (w > 0)
-            asprintf(&cat, "%s[v%d][a%d]", g ? g : "", k, k);
-        else
-            asprintf(&cat, "%s[a%d]", g ? g : "", k);
-        free(g);
+        {
+            addf(&g, "[%d:v]scale=%d:%d:force_original_aspect_ratio=decrease,"
+                     "pad=%d:%d:(ow-iw)/2:(oh-ih)/2,setsar=1,fps=15[v%d];", fs, w, h, w, h, k);
+            if (area && area[0] > 0 && area[1] > 0 && !empty(s[i].video))
+            {
+                /* The camera video inset at the area. */
+                add_input(a, dir, s[i].video, s[i].videoin + from - s[i].begin, to - from);
+                addf(&g, "[%d:v]scale=%d:%d,setsar=1[c%d];[v%d][c%d]overlay=%d:%d:eof_action=pass[o%d];",
+                     in++, area[0], area[1], k, k, k, area[3], area[2], k);
+                addf(&c, "[o%d]", k);
+            }
+            else
+                addf(&c, "[v%d]", k);
+        }
+        addf(&g, "[%d:a]aresample=48000,aformat=channel_layouts=stereo[a%d];", fs, k);
+        addf(&c, "[a%d]", k);
         k++;
     }
     *out = NULL;
     if (k > 0)
-        asprintf(out, "%s%sconcat=n=%d:v=%d:a=1%s[a]", graph, cat, k, w > 0, w > 0 ? "[v]" : "");
-    free(graph);
-    free(cat);
-    return k;
+        asprintf(out, "%s%sconcat=n=%d:v=%d:a=1%s[a]", g, c, k, w > 0, w > 0 ? "[v]" : "");
+    free(g);
+    free(c);
+    return in;
 }
 
 int cont_segs(cont *c, seg **out)

@@ -84,8 +84,8 @@ int cont_set_extend(const char *proj, const char *fsp, const char *csr, const ch
 int cont_get_extend(const char *proj, const char *fsp, const char *csr, const char *photo,
                     const char *inte, const char *bgm, const char *images);
 
-/* ---- a project's timeline: the <files><item begin end in fs/> of its .fsp ---- */
-typedef struct seg { int begin, end, in; char *fs; } seg;
+/* ---- a project's timeline: the <files><item begin end in fs video videoin/> of its .fsp ---- */
+typedef struct seg { int begin, end, in, videoin; char *fs, *video; } seg;
 /* Parses the items from the .fsp text; returns their number (*out malloc'd). */
 int fsp_segs(const char *xml, seg **out);
 /* Same, from a .fsp file. */
@@ -110,16 +110,16 @@ void argf(args *a, const char *fmt, ...);
 void args_free(args *a);
 /* Adds the inputs that render [b, e) of the timeline (media files named relative to dir)
  * and gives in *graph (malloc'd) the filter making of them a stream [v] (w x h, when
- * w > 0) and a stream [a] (48 kHz stereo). Returns the number of inputs (0: nothing on
- * the timeline there). */
+ * w > 0; with the camera video inset at area {w, h, top, left} when area is given) and a
+ * stream [a] (48 kHz stereo). Returns the number of inputs (0: nothing on the timeline
+ * there). */
 int timeline_args(args *a, const seg *s, int n, const char *dir, int b, int e, int w, int h,
-                  char **graph);
+                  const int *area, char **graph);
 
 /* The X screen's size (libX11, loaded when first needed); 1024x768 without a display. */
 void screen_size(int *w, int *h);
 
 /* mkdir -p of the folder of a file path. */
 void mkdirs_for(const char *file);
-int copy_file(const char *src, const char *dst);
 
 #endif

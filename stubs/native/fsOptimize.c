@@ -1,5 +1,6 @@
 /* Stand-in for fsOptimize.dll, the project renderer: fs2mp4 renders a project's
- * timeline (the media files its .fsp lists) into an mp4, fs2wav a span of it into a
+ * timeline (the media files its .fsp lists, the camera video inset at the area
+ * SetVideoAreaInMp4 gives) into an mp4, fs2wav a span of it into a
  * wav, each by handing on to Debian's ffmpeg in the background; the status calls
  * report the timeline position reached and -1 once done; the stop calls end it. */
 #include "common.h"
@@ -61,7 +62,8 @@ int fs2mp4(const wchar16 *wfsp, const wchar16 *wdst, const wchar16 *wffmpeg, int
     if (endTime > 0 && endTime < mp4end)
         mp4end = endTime;
     char *graph;
-    k = timeline_args(&mp4args, s, n, dir, 0, mp4end, w > 0 ? w : 640, h > 0 ? h : 480, &graph);
+    int area[4] = {vid_w, vid_h, vid_top, vid_left};
+    k = timeline_args(&mp4args, s, n, dir, 0, mp4end, w > 0 ? w : 640, h > 0 ? h : 480, area, &graph);
     const char *amap = "[a]";
     if (k > 0 && !empty(bgm) && access(bgm, R_OK) == 0)
     {
@@ -166,7 +168,7 @@ int fs2wav(const wchar16 *wfsp, const wchar16 *wdst, const wchar16 *wbgm, int bg
     wavbegin = begin;
     wavend = end > 0 ? end : segs_end(s, n);
     char *graph;
-    int k = timeline_args(&wavargs, s, n, dir, begin, wavend, 0, 0, &graph);
+    int k = timeline_args(&wavargs, s, n, dir, begin, wavend, 0, 0, NULL, &graph);
     if (k > 0)
     {
         arg(&wavargs, "-filter_complex");

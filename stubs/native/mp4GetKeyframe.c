@@ -30,8 +30,8 @@ int mp4GetKeyframeW(const wchar16 *wmp4, const wchar16 *wtxt)
             }
         }
         fclose(in);
-        if (waitpid(pid, &st, 0) == pid && WIFEXITED(st) && WEXITSTATUS(st) == 0 && n > 0)
-            r = 0;
+        waitpid(pid, &st, 0);
+        r = n > 0 ? 0 : -1;
     }
     if (out)
         fclose(out);

@@ -76,8 +76,6 @@ int EnableMenuItem(void *menu, uint32_t id, uint32_t enable) { return -1; }
 /* The desktop and its device context, for GetDeviceCaps (gdi32). */
 int GetDesktopWindow(void) { return 0x10010; }
 int GetWindowDC(int hWnd) { return 0x20020; }
-int ReleaseDC(int hWnd, int hdc) { return 1; }
-void mouse_event(int64_t flags, int64_t dx, int64_t dy, int64_t buttons, int64_t extra) {}
 
 /* Mode 0 and the stored mode (ENUM_REGISTRY_SETTINGS, -2) are the screen's size;
  * there are no other modes. DEVMODEW: dmBitsPerPel at 168, dmPelsWidth at 172,
