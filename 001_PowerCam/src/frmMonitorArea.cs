@@ -73,6 +73,7 @@ namespace PowerCam
             this.FormBorderStyle = FormBorderStyle.None;
             this.Name = "frmMonitorArea";
             this.ShowInTaskbar = false;
+            this.StartPosition = FormStartPosition.Manual;
             this.Text = "frmMonitorArea";
             this.TopMost = true;
             this.ResumeLayout(false);
