@@ -1,9 +1,12 @@
 /* Stand-in for fsLib_v10.dll: the microphone's mixer lines, file facts (format
  * version, length), the on-screen canvas and whiteboard of a recording, playing back a
  * test recording (no speaker here: it plays by the clock for the length of the file),
- * and the crash-dump upload (no server: it finishes at once). */
+ * and the crash-dump upload (no server: it finishes at once, noted in stubs.log). */
 #include "common.h"
+#include <dlfcn.h>
+#include <stdio.h>
 #include <stdlib.h>
+#include <string.h>
 #include <sys/stat.h>
 #include <time.h>
 
@@ -128,7 +131,32 @@ static int upload_done = 1;
 void UploadDumpFile(const wchar16 *dump, const wchar16 *sn, const wchar16 *user,
                     const wchar16 *email, const wchar16 *phone, const wchar16 *ver)
 {
-    /* There is no crash-report server to reach: the upload ends at once. */
+    /* There is no crash-report server to reach: the upload ends at once. Like the stand-in
+     * programs (stubs/bin) it records its arguments, one line in stubs.log beside it (or
+     * $PCSTUB_LOG). */
+    const wchar16 *a[6] = { dump, sn, user, email, phone, ver };
+    char path[4096];
+    Dl_info me;
+    const char *log = getenv("PCSTUB_LOG");
+    if (empty(log) && dladdr((void *)UploadDumpFile, &me) && me.dli_fname && strrchr(me.dli_fname, '/'))
+    {
+        snprintf(path, sizeof(path), "%.*s/stubs.log",
+                 (int)(strrchr(me.dli_fname, '/') - me.dli_fname), me.dli_fname);
+        log = path;
+    }
+    FILE *f = empty(log) ? NULL : fopen(log, "a");
+    if (f)
+    {
+        fputs("UploadDumpFile", f);
+        for (int i = 0; i < 6; i++)
+        {
+            char *s = u16to8(a[i]);
+            fprintf(f, " \"%s\"", s ? s : "");
+            free(s);
+        }
+        fputc('\n', f);
+        fclose(f);
+    }
     upload_done = 1;
 }
 

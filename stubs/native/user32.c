@@ -1,12 +1,16 @@
 /* Stand-in for the user32.dll entry points the code calls. There is no Windows
- * window manager here: window styles, positions, regions and messages are plain
- * no-ops, other programs' windows are never found (FindWindow, EnumWindows), and the
- * system menu is absent. The keyboard hook keeps its procedures; keybd_event
- * (how a host synthesizes a keystroke) passes the key through them as Windows does.
+ * window manager here: window styles, positions and messages are plain no-ops, other
+ * programs' windows are never found (FindWindow, EnumWindows), and the system menu is
+ * absent. SetWindowRgn makes the region (gdi32's rectangles) the X window's shape.
+ * The keyboard hook keeps its procedures; keybd_event (how a host synthesizes a
+ * keystroke) passes the key through them as Windows does.
  * The display has one mode, the X screen's size. */
 #include "common.h"
 #include <stddef.h>
+#include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
+#include <dlfcn.h>
 
 typedef int (*HOOKPROC)(int code, int wParam, int lParam);
 #define MAXHOOK 8
@@ -67,11 +71,76 @@ int GetWindowLong(void *hWnd, int idx) { return 0; }
 int SetWindowLong(void *hWnd, int idx, int v) { return 0; }
 int SetLayeredWindowAttributes(void *hWnd, uint32_t key, uint8_t alpha, uint32_t flags) { return 1; }
 int SetWindowPos(void *hWnd, void *after, int x, int y, int cx, int cy, uint32_t flags) { return 1; }
-int SetWindowRgn(void *hWnd, void *rgn, int redraw) { return 1; }
 int InvalidateRect(void *hWnd, void *rect, int erase) { return 1; }
 int UpdateWindow(void *hWnd) { return 1; }
 void *GetSystemMenu(void *hWnd, int revert) { return NULL; }
 int EnableMenuItem(void *menu, uint32_t id, uint32_t enable) { return -1; }
+
+/* Under Mono's X11 Windows Forms a handle is the X client window; its parent is the
+ * whole window (with any non-client part), whose corner is the origin of a window
+ * region. The whole window gets the region as its bounding shape (which clips the client
+ * window too). libX11 and libXext are loaded when first needed; without them or a
+ * display nothing is shaped. Either way the system then owns the region: it is freed. */
+typedef struct { short x, y; unsigned short w, h; } xrect;
+int SetWindowRgn(void *hWnd, void *rgn, int redraw)
+{
+    static void *dpy;
+    static int (*tree)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned *);
+    static void (*shape)(void *, unsigned long, int, int, int, xrect *, int, int, int);
+    static int (*xfree)(void *), (*flush)(void *);
+    static int done;
+    static uint32_t (*getdata)(void *, uint32_t, uint8_t *);
+    static int (*del)(void *);
+    if (!done)
+    {
+        done = 1;
+        void *x = dlopen("libX11.so.6", RTLD_LAZY), *xe = dlopen("libXext.so.6", RTLD_LAZY);
+        void *(*open)(const char *) = x ? (void *(*)(const char *))dlsym(x, "XOpenDisplay") : NULL;
+        tree = x ? dlsym(x, "XQueryTree") : NULL;
+        xfree = x ? dlsym(x, "XFree") : NULL;
+        flush = x ? dlsym(x, "XFlush") : NULL;
+        shape = xe ? dlsym(xe, "XShapeCombineRectangles") : NULL;
+        dpy = (open && tree && xfree && flush && shape) ? open(NULL) : NULL;
+        /* gdi32's stand-in, beside this library, keeps the regions. */
+        Dl_info me;
+        char path[4096];
+        void *g = NULL;
+        if (dladdr((void *)SetWindowRgn, &me) && me.dli_fname && strrchr(me.dli_fname, '/'))
+        {
+            snprintf(path, sizeof(path), "%.*s/libgdi32.so",
+                     (int)(strrchr(me.dli_fname, '/') - me.dli_fname), me.dli_fname);
+            g = dlopen(path, RTLD_LAZY);
+        }
+        getdata = g ? dlsym(g, "GetRegionData") : NULL;
+        del = g ? dlsym(g, "DeleteObject") : NULL;
+    }
+    uint32_t size = getdata ? getdata(rgn, 0, NULL) : 0;
+    if (!size)
+        return 0;
+    uint8_t *data = malloc(size);
+    getdata(rgn, size, data);
+    if (dpy)
+    {
+        int32_t n, *r = (int32_t *)(data + 32);
+        memcpy(&n, data + 8, 4);
+        xrect *xr = malloc(sizeof(xrect) * (n + 1));
+        for (int i = 0; i < n; i++, r += 4)
+            xr[i] = (xrect){ r[0], r[1], r[2] - r[0], r[3] - r[1] };
+        unsigned long root, parent, *kids = NULL;
+        unsigned nkids;
+        unsigned long win = (unsigned long)(uintptr_t)hWnd;
+        if (tree(dpy, win, &root, &parent, &kids, &nkids) && parent != root)
+            win = parent;
+        if (kids)
+            xfree(kids);
+        shape(dpy, win, 0 /* ShapeBounding */, 0, 0, xr, n, 0 /* ShapeSet */, 0 /* Unsorted */);
+        flush(dpy);
+        free(xr);
+    }
+    free(data);
+    del(rgn);
+    return 1;
+}
 
 /* The desktop and its device context, for GetDeviceCaps (gdi32). */
 int GetDesktopWindow(void) { return 0x10010; }
