@@ -737,6 +737,124 @@ namespace PowerCamPPT
         }
 
         /// <summary>
+        /// Office程式載入此Add-in時觸發此事件。
+        /// Implements the OnConnection method of the IDTExtensibility2 interface.
+        /// Receives notification that the Add-in is being loaded.
+        /// Add-in載入時作初始化工作。
+        /// </summary>
+        /// <param name='application'>Root object of the host application.</param>
+        /// <param name='connectMode'>Describes how the Add-in is being loaded.</param>
+        /// <param name='addInInst'>Object representing this Add-in.</param>
+        /// <param name='custom'>Array of parameters that are host application specific.</param>
+        public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        {
+            LogAppend("OnConnection Add-in is loading.");
+            PptApp = (Microsoft.Office.Interop.PowerPoint.Application)application;
+
+            // The major version is the number before the first dot of Version: "14.0" gives 14.
+            m_nPowerPointMajorVer = Convert.ToInt32(PptApp.Version.Split('.')[0]);
+            m_bOffice2007_Up = (m_nPowerPointMajorVer >= 12);
+
+            // The library's dialogs record for PowerPoint; its texts come from Lang on first use.
+            PowerCam.Global.Recorder = "PPT";
+            ExpireDate = PowerCam.Register.CheckExpireDate();
+
+            // One-shot timers that move work out of PowerPoint events and the keyboard hook.
+            tmrPrepareAndRecord = new System.Windows.Forms.Timer();
+            tmrPrepareAndRecord.Interval = 500;
+            tmrPrepareAndRecord.Tick += new EventHandler(tmrPrepareAndRecord_Tick);
+            tmrSwitchPenColor = new System.Windows.Forms.Timer();
+            tmrSwitchPenColor.Interval = 100;
+            tmrSwitchPenColor.Tick += new EventHandler(tmrSwitchPenColor_Tick);
+            tmrF10Canvas = new System.Windows.Forms.Timer();
+            tmrF10Canvas.Interval = 100;
+            tmrF10Canvas.Tick += new EventHandler(tmrF10Canvas_Tick);
+            tmrF11Whiteboard = new System.Windows.Forms.Timer();
+            tmrF11Whiteboard.Interval = 100;
+            tmrF11Whiteboard.Tick += new EventHandler(tmrF11Whiteboard_Tick);
+            tmrF12Stop = new System.Windows.Forms.Timer();
+            tmrF12Stop.Interval = 100;
+            tmrF12Stop.Tick += new EventHandler(tmrF12Stop_Tick);
+            // Samples the input volume once a second while recording.
+            tmrLowVolTest = new System.Windows.Forms.Timer();
+            tmrLowVolTest.Interval = 1000;
+            tmrLowVolTest.Tick += new EventHandler(tmrLowVolTest_Tick);
+            // Always running: each tick refreshes the touch time while recording.
+            tmrTouch = new System.Windows.Forms.Timer();
+            tmrTouch.Interval = 1000;
+            tmrTouch.Tick += new EventHandler(tmrTouch_Tick);
+            tmrTouch.Enabled = true;
+
+            PptApp.PresentationClose += new EApplication_PresentationCloseEventHandler(PptApp_PresentationClose);
+            PptApp.SlideShowEnd += new EApplication_SlideShowEndEventHandler(PptApp_SlideShowEnd);
+            PptApp.SlideShowNextSlide += new EApplication_SlideShowNextSlideEventHandler(PptApp_SlideShowNextSlide);
+            PptApp.SlideShowBegin += new EApplication_SlideShowBeginEventHandler(PptApp_SlideShowBegin);
+            PptApp.PresentationOpen += new EApplication_PresentationOpenEventHandler(PptApp_PresentationOpen);
+            PptApp.WindowActivate += new EApplication_WindowActivateEventHandler(PptApp_WindowActivateEventHandler);
+
+            // OnDisconnection removes these again.
+            Microsoft.Win32.SystemEvents.PowerModeChanged += new Microsoft.Win32.PowerModeChangedEventHandler(PowerCam.Global.SystemEvents_PowerModeChanged);
+            Microsoft.Win32.SystemEvents.SessionEnding += new Microsoft.Win32.SessionEndingEventHandler(PowerCam.Global.SystemEvents_SessionEnding);
+
+            // 2007 and later get the record button in the quick-access bar file (PowerPoint.qat on
+            // 2007, PowerPoint.officeUI later); earlier versions get a toolbar button and a menu.
+            if (m_bOffice2007_Up == true)
+            {
+                m_qatPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Microsoft\\Office\\"
+                    + ((m_nPowerPointMajorVer == 12) ? "PowerPoint.qat" : "PowerPoint.officeUI");
+                SymeRex.AddIn.SetPowerPointQat(m_qatPath, m_nPowerPointMajorVer);
+            }
+            else
+            {
+                m_ctlBtnRec = SymeRex.AddIn.CreateAddInRecordButton(PptApp, connectMode, (COMAddIn)addInInst);
+                m_ctlBtnRec.Click += new _CommandBarButtonEvents_ClickEventHandler(m_ctlBtnRec_Click);
+
+                // The "DalvoTro" menu, which RemoveAddInCommandBarButton deletes by its caption.
+                CommandBarPopup menuBar = (CommandBarPopup)PptApp.CommandBars.ActiveMenuBar.Controls.Add(MsoControlType.msoControlPopup, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                menuBar.Caption = "DalvoTro";
+                m_menuEdit = AddMenuButton(menuBar, "mnuEdit", "Edit", new _CommandBarButtonEvents_ClickEventHandler(m_menuEdit_Click));
+                m_menuPreview = AddMenuButton(menuBar, "mnuPreview", "Preview", new _CommandBarButtonEvents_ClickEventHandler(m_menuPreview_Click));
+                m_menuCompress = AddMenuButton(menuBar, "mnuCompress", "Compress", new _CommandBarButtonEvents_ClickEventHandler(m_menuCompress_Click));
+                m_menuConfigure = AddMenuButton(menuBar, "mnuConfigure", "Configure", new _CommandBarButtonEvents_ClickEventHandler(m_menuConfigure_Click));
+
+                m_PublishBarMenu = (CommandBarPopup)menuBar.Controls.Add(MsoControlType.msoControlPopup, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                m_PublishBarMenu.Caption = PowerCam.Lang.GetResource("frmPPT", "mnuPublish", "Publish");
+                m_menuPublish2WMV = AddMenuButton(m_PublishBarMenu, "mnuWMV", "WMV", new _CommandBarButtonEvents_ClickEventHandler(m_menuPublish2WMV_Click));
+                m_menuPublish2MP4 = AddMenuButton(m_PublishBarMenu, "mnuMP4", "MP4", new _CommandBarButtonEvents_ClickEventHandler(m_menuPublish2MP4_Click));
+                m_menuPublish2MP3 = AddMenuButton(m_PublishBarMenu, "mnuAudio", "MP3 Audio", new _CommandBarButtonEvents_ClickEventHandler(m_menuPublish2MP3_Click));
+                m_menuPublish2DalvoTro7 = AddMenuButton(m_PublishBarMenu, "mnuDalvoTro7", "DalvoTro7", new _CommandBarButtonEvents_ClickEventHandler(m_menuPublish2DalvoTro7_Click));
+                m_menuPublish2DalvoTro9 = AddMenuButton(m_PublishBarMenu, "mnuDalvoTro9", "DalvoTro9", new _CommandBarButtonEvents_ClickEventHandler(m_menuPublish2DalvoTro9_Click));
+                m_menuPublish2RemoveCameraVideo = AddMenuButton(m_PublishBarMenu, "mnuRemoveCameraVideo", "Remove Camera Video", new _CommandBarButtonEvents_ClickEventHandler(m_menuPublish2RemoveCameraVideo_Click));
+
+                m_AdvBarMenu = (CommandBarPopup)menuBar.Controls.Add(MsoControlType.msoControlPopup, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                m_AdvBarMenu.Caption = PowerCam.Lang.GetResource("frmPPT", "mnuAdvanced", "Advanced");
+                m_menuAdvEdit = AddMenuButton(m_AdvBarMenu, "mnuAdvEdit", "Advanced Edit", new _CommandBarButtonEvents_ClickEventHandler(m_menuAdvEdit_Click));
+                m_menuChangeRes = AddMenuButton(m_AdvBarMenu, "mnuChangeRes", "Change Resolution", new _CommandBarButtonEvents_ClickEventHandler(m_menuChangeRes_Click));
+                m_menuCfgDevice = AddMenuButton(m_AdvBarMenu, "mnuDevice", "Camera", new _CommandBarButtonEvents_ClickEventHandler(m_menuCfgDevice_Click));
+                p_menuCfgBgMusic = AddMenuButton(m_AdvBarMenu, "mnuMusic", "Background Music", new _CommandBarButtonEvents_ClickEventHandler(p_menuCfgBgMusic_Click));
+                m_menuThemeEdit = AddMenuButton(m_AdvBarMenu, "mnuThemeEdit", "Theme Edit", new _CommandBarButtonEvents_ClickEventHandler(m_menuThemeEdit_Click));
+
+                m_menuRegister = AddMenuButton(menuBar, "mnuRegister", "Register", new _CommandBarButtonEvents_ClickEventHandler(m_menuRegister_Click));
+                m_menuRegister.Visible = !(ExpireDate == 9999);
+                m_menuHelp = AddMenuButton(menuBar, "mnuHelp", "Help", new _CommandBarButtonEvents_ClickEventHandler(m_menuHelp_Click));
+                m_menuAbout = AddMenuButton(menuBar, "mnuAbout", "About", new _CommandBarButtonEvents_ClickEventHandler(m_menuAbout_Click));
+            }
+        }
+
+        /// <summary>
+        /// Adds one item to a version-11 menu, with its caption from the language file under the
+        /// ribbon id of the same action, and hooks its Click handler.
+        /// </summary>
+        private CommandBarButton AddMenuButton(CommandBarPopup menu, string strId, string strCaption, _CommandBarButtonEvents_ClickEventHandler handler)
+        {
+            CommandBarButton button = (CommandBarButton)menu.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            button.Caption = PowerCam.Lang.GetResource("frmPPT", strId, strCaption);
+            button.Tag = strId;
+            button.Click += handler;
+            return button;
+        }
+
+        /// <summary>
         /// Office程式關閉時觸發此事件。
         /// Implements the OnDisconnection method of the IDTExtensibility2 interface.
         /// Receives notification that the Add-in is being unloaded.
@@ -1001,9 +1119,9 @@ namespace PowerCamPPT
                 return;
             }
 
-            // A value of -1 means trial expired or unregistered. The trial dialog must return OK
-            // to go on.
-            if (ExpireDate == -1 && PowerCam.FsRegistry.GetSetting("configure", "chkTrialPromote", "1") == "1")
+            // A value of -1 (or -2, long expired) means trial expired or unregistered. The trial
+            // dialog must return OK to go on.
+            if (ExpireDate < 0 && PowerCam.FsRegistry.GetSetting("configure", "chkTrialPromote", "1") == "1")
             {
                 PowerCam.frmTrialMsg frmTrialMsgObj = new PowerCam.frmTrialMsg();
                 if (frmTrialMsgObj.ShowDialog() != DialogResult.OK)
@@ -1517,7 +1635,7 @@ namespace PowerCamPPT
             }
 
             // check for expiry date
-            if (PowerCam.Register.CheckExpireDate() == -1)
+            if (PowerCam.Register.CheckExpireDate() < 0)
             {
                 if (PowerCam.Global.ProjectFolder != "")
                 {
@@ -1595,7 +1713,7 @@ namespace PowerCamPPT
             }
 
             // check for expiry date
-            if (PowerCam.Register.CheckExpireDate() == -1)
+            if (PowerCam.Register.CheckExpireDate() < 0)
             {
                 if (PowerCam.Global.ProjectFolder != "")
                 {
@@ -2085,7 +2203,7 @@ namespace PowerCamPPT
             }
 
             // check for expiry date
-            if (PowerCam.Register.CheckExpireDate() == -1)
+            if (PowerCam.Register.CheckExpireDate() < 0)
             {
                 if (PowerCam.Global.ProjectFolder != "")
                 {
@@ -2275,7 +2393,7 @@ namespace PowerCamPPT
                 }
             }
 
-            PowerCam.frmDevice frmDeviceObj = new PowerCam.frmDevice(PowerCam.frmDevice.LayoutType.CAMERA, false);
+            PowerCam.frmDevice frmDeviceObj = new PowerCam.frmDevice(PowerCam.frmDevice.LayoutType.VIDEO_ONLY, false);
             frmDeviceObj.ShowDialog();
             if (PowerCam.Global.ProjectFolder != "")
             {
@@ -2311,7 +2429,7 @@ namespace PowerCamPPT
                 }
             }
 
-            PowerCam.frmDevice frmDeviceObj = new PowerCam.frmDevice(PowerCam.frmDevice.LayoutType.MIC, true);
+            PowerCam.frmDevice frmDeviceObj = new PowerCam.frmDevice(PowerCam.frmDevice.LayoutType.AUDIO_ONLY, true);
             frmDeviceObj.ShowDialog();
             if (PowerCam.Global.ProjectFolder != "")
             {

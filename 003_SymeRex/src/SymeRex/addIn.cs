@@ -167,16 +167,17 @@ namespace SymeRex {
     }
 
     /// <summary>
-    /// Exceptions from any Delete reach the caller.
+    /// Each Delete throws when that caption is absent, so the exception is swallowed and every
+    /// control is still tried.
     /// </summary>
     public static void RemoveAddInCommandBarButton(Microsoft.Office.Interop.PowerPoint.Application PptApp, ext_DisconnectMode RemoveMode) {
-      PptApp.CommandBars["Standard"].Controls["DalvoTro Record"].Delete(Type.Missing);
-      PptApp.CommandBars["Standard"].Controls["powercam6 Record"].Delete(Type.Missing);
-      PptApp.CommandBars["Standard"].Controls["PowerCam Record"].Delete(Type.Missing);
+      try { PptApp.CommandBars["Standard"].Controls["DalvoTro Record"].Delete(Type.Missing); } catch { }
+      try { PptApp.CommandBars["Standard"].Controls["powercam6 Record"].Delete(Type.Missing); } catch { }
+      try { PptApp.CommandBars["Standard"].Controls["PowerCam Record"].Delete(Type.Missing); } catch { }
 
-      PptApp.CommandBars.ActiveMenuBar.Controls["DalvoTro"].Delete(Type.Missing);
-      PptApp.CommandBars.ActiveMenuBar.Controls["PowerCam6"].Delete(Type.Missing);
-      PptApp.CommandBars.ActiveMenuBar.Controls["PowerCam"].Delete(Type.Missing);
+      try { PptApp.CommandBars.ActiveMenuBar.Controls["DalvoTro"].Delete(Type.Missing); } catch { }
+      try { PptApp.CommandBars.ActiveMenuBar.Controls["PowerCam6"].Delete(Type.Missing); } catch { }
+      try { PptApp.CommandBars.ActiveMenuBar.Controls["PowerCam"].Delete(Type.Missing); } catch { }
     }
     #endregion
   }

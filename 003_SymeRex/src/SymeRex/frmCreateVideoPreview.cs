@@ -50,7 +50,7 @@ namespace SymeRex
     {
       {
         int iWidth = 0, iHeight = 0;
-        Global.ParseResolution(Global.Fsp.VideoSize, ref iWidth, ref iHeight);
+        ProjectFsp.GetResolution(Global.Fsp.VideoSize, ref iWidth, ref iHeight);
 
         // Anchored to the parent's bottom-right corner: parent Right 1920, Bottom 1080 and video
         // 320x240 give X 1600, Y 840.

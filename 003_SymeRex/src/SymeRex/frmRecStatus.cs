@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace SymeRex
+{
+  public partial class frmRecStatus : Form
+  {
+  }
+}
