@@ -1037,7 +1037,8 @@ namespace PowerCam
         private Bitmap LoadUnlockedBitmap(String strPath)
         {
             if (!File.Exists(strPath)) return null;
-            Bitmap bmOrg = new Bitmap(strPath);
+            // Read through a stream: under Mono, Bitmap(string) hands the path to libgdiplus, which takes no "\\" paths.
+            Bitmap bmOrg = new Bitmap(new MemoryStream(File.ReadAllBytes(strPath)));
             Bitmap bmSave = new Bitmap(bmOrg);
             bmOrg.Dispose();
             return bmSave;

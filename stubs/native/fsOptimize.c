@@ -1,6 +1,7 @@
 /* Stand-in for fsOptimize.dll, the project renderer: fs2mp4 renders a project's
  * timeline (the media files its .fsp lists, the camera video inset at the area
- * SetVideoAreaInMp4 gives) into an mp4, fs2wav a span of it into a
+ * SetVideoAreaInMp4 gives) into an mp4 with a key frame at each of its index
+ * positions (so the chapters fall on key frames), fs2wav a span of it into a
  * wav, each by handing on to Debian's ffmpeg in the background; the status calls
  * report the timeline position reached and -1 once done; the stop calls end it. */
 #include "common.h"
@@ -41,6 +42,39 @@ static void *mp4_work(void *p)
 {
     mp4job.result = job_ffmpeg(&mp4job, 0, mp4args.v) == 0 ? 0 : -1;
     return NULL;
+}
+
+/* The index (chapter) positions of the .fsp before end, rounded up to 100 ms as the
+ * project loader does, as ffmpeg's -force_key_frames list in seconds; NULL when none. */
+static char *index_times(const char *fsp, int end)
+{
+    FILE *f = fopen(fsp, "rb");
+    char *d = NULL, *t = NULL;
+    size_t n = 0;
+    if (!f)
+        return NULL;
+    FILE *m = open_memstream(&d, &n);
+    int c;
+    while ((c = fgetc(f)) != EOF)
+        fputc(c, m);
+    fclose(m);
+    fclose(f);
+    char *p = strstr(d, "<index"), *e = p ? strstr(p, "</index>") : NULL;
+    while (p && e && (p = strstr(p, "<pos>")) && p < e)
+    {
+        int pos = atoi(p += 5);
+        if (pos % 100 > 0)
+            pos += 100 - pos % 100;
+        if (pos > 0 && pos < end)
+        {
+            char *o = t;
+            t = NULL;
+            asprintf(&t, "%s%s%.3f", o ? o : "", o ? "," : "", pos / 1000.0);
+            free(o);
+        }
+    }
+    free(d);
+    return t;
 }
 
 /* Returns 1: started, poll getFs2mp4Status. */
@@ -96,6 +130,13 @@ int fs2mp4(const wchar16 *wfsp, const wchar16 *wdst, const wchar16 *wffmpeg, int
     arg(&mp4args, "libx264");
     arg(&mp4args, "-pix_fmt");
     arg(&mp4args, "yuv420p");
+    char *keys = index_times(fsp, mp4end);
+    if (keys)
+    {
+        arg(&mp4args, "-force_key_frames");
+        arg(&mp4args, keys);
+        free(keys);
+    }
     if (force_kbps && custom_kbps > 0)
     {
         arg(&mp4args, "-b:v");
