@@ -817,7 +817,8 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
 
         /// <summary>
-        /// Raises SlideShowEnd while the window still counts among the show windows, then closes it.
+        /// Takes the show off the screen and raises SlideShowEnd while the window still counts among the show
+        /// windows, then closes it.
         /// </summary>
         internal void End()
         {
@@ -826,6 +827,7 @@ namespace Microsoft.Office.Interop.PowerPoint
                 return;
             }
             m_state = PpSlideShowState.ppSlideShowDone;
+            m_form.Hide();
             try
             {
                 m_pres.m_app.RaiseSlideShowEndNow(m_pres);
