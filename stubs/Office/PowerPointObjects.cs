@@ -779,6 +779,62 @@ namespace Microsoft.Office.Interop.PowerPoint
             m_form.MouseClick += (s, e) => { if (e.Button == MouseButtons.Left && !m_bClosed) Next(); };
             m_form.KeyDown += Form_KeyDown;
             m_form.FormClosing += (s, e) => { if (!m_bClosed) { e.Cancel = true; Exit(); } };
+            m_form.HandleCreated += (s, e) => SetScreenClass(m_form.Handle);
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct XClassHint
+        {
+            public string res_name;
+            public string res_class;
+        }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern int XQueryTree(IntPtr display, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int nChildren);
+
+        [DllImport("libX11")]
+        private static extern int XSetClassHint(IntPtr display, IntPtr w, ref XClassHint hint);
+
+        [DllImport("libX11")]
+        private static extern int XFree(IntPtr data);
+
+        [DllImport("libX11")]
+        private static extern int XFlush(IntPtr display);
+
+        private static IntPtr s_display = IntPtr.Zero;
+
+        /// <summary>
+        /// Gives the show's top-level X window (the parent of the form's client window) PowerPoint's show window
+        /// class, "screenClass", as its WM_CLASS. Without X (or libX11) nothing is done.
+        /// </summary>
+        private static void SetScreenClass(IntPtr hWnd)
+        {
+            try
+            {
+                if (s_display == IntPtr.Zero)
+                {
+                    s_display = XOpenDisplay(IntPtr.Zero);
+                }
+                IntPtr root, parent, children;
+                int nChildren;
+                if (s_display == IntPtr.Zero || XQueryTree(s_display, hWnd, out root, out parent, out children, out nChildren) == 0)
+                {
+                    return;
+                }
+                if (children != IntPtr.Zero)
+                {
+                    XFree(children);
+                }
+                XClassHint hint = new XClassHint { res_name = "POWERPNT", res_class = "screenClass" };
+                XSetClassHint(s_display, (parent != root) ? parent : hWnd, ref hint);
+                XFlush(s_display);
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+            }
         }
 
         private void Form_KeyDown(object sender, KeyEventArgs e)

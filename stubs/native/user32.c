@@ -1,6 +1,6 @@
 /* Stand-in for the user32.dll entry points the code calls. There is no Windows
- * window manager here: window styles, positions and messages are plain no-ops, other
- * programs' windows are never found (FindWindow, EnumWindows), and the system menu is
+ * window manager here: window styles, positions and messages are plain no-ops, EnumWindows
+ * finds no windows (FindWindow searches the X server's), and the system menu is
  * absent. SetWindowRgn makes the region (gdi32's rectangles) the X window's shape.
  * The keyboard hook keeps its procedures; keybd_event (how a host synthesizes a
  * keystroke) passes the key through them as Windows does.
@@ -61,7 +61,81 @@ uint32_t GetWindowThreadProcessId(void *hWnd, uint32_t *pid)
     return 0;
 }
 
-void *FindWindow(const char *cls, const char *name) { return NULL; }
+/* FindWindow looks among the X server's top-level windows (the root's children, top of the
+ * stack first, and their children, which is where a window manager's frame puts them) for
+ * one whose WM_CLASS class and WM_NAME are those asked for (NULL: any), and returns its X
+ * window; NULL when there is none or no display. */
+typedef struct { char *res_name, *res_class; } xclasshint;
+static void *dpyFind;
+static int (*xtree)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned *);
+static int (*xclass)(void *, unsigned long, xclasshint *), (*xname)(void *, unsigned long, char **), (*xfree2)(void *);
+
+static int window_is(unsigned long w, const char *cls, const char *name)
+{
+    xclasshint ch = { NULL, NULL };
+    char *title = NULL;
+    int ok = 1;
+    if (cls)
+    {
+        ok = xclass(dpyFind, w, &ch) && ch.res_class && strcmp(ch.res_class, cls) == 0;
+        if (ch.res_name)
+            xfree2(ch.res_name);
+        if (ch.res_class)
+            xfree2(ch.res_class);
+    }
+    if (ok && name)
+    {
+        ok = xname(dpyFind, w, &title) && title && strcmp(title, name) == 0;
+        if (title)
+            xfree2(title);
+    }
+    return ok;
+}
+
+void *FindWindow(const wchar16 *lpClassName, const wchar16 *lpWindowName)
+{
+    static int done;
+    static unsigned long (*xroot)(void *);
+    if (!done)
+    {
+        done = 1;
+        void *x = dlopen("libX11.so.6", RTLD_LAZY);
+        void *(*open)(const char *) = x ? (void *(*)(const char *))dlsym(x, "XOpenDisplay") : NULL;
+        xroot = x ? dlsym(x, "XDefaultRootWindow") : NULL;
+        xtree = x ? dlsym(x, "XQueryTree") : NULL;
+        xclass = x ? dlsym(x, "XGetClassHint") : NULL;
+        xname = x ? dlsym(x, "XFetchName") : NULL;
+        xfree2 = x ? dlsym(x, "XFree") : NULL;
+        dpyFind = (open && xroot && xtree && xclass && xname && xfree2) ? open(NULL) : NULL;
+    }
+    if (!dpyFind)
+        return NULL;
+    char *cls = u16to8(lpClassName), *name = u16to8(lpWindowName);
+    unsigned long root, parent, *tops = NULL, *kids, found = 0;
+    unsigned ntops = 0, nkids;
+    xtree(dpyFind, xroot(dpyFind), &root, &parent, &tops, &ntops);
+    for (int i = (int)ntops - 1; i >= 0 && !found; i--)
+    {
+        if (window_is(tops[i], cls, name))
+        {
+            found = tops[i];
+            break;
+        }
+        kids = NULL;
+        if (xtree(dpyFind, tops[i], &root, &parent, &kids, &nkids))
+            for (int k = (int)nkids - 1; k >= 0 && !found; k--)
+                if (window_is(kids[k], cls, name))
+                    found = kids[k];
+        if (kids)
+            xfree2(kids);
+    }
+    if (tops)
+        xfree2(tops);
+    free(cls);
+    free(name);
+    return (void *)(uintptr_t)found;
+}
+
 typedef int (*ENUMPROC)(void *hWnd, int lParam);
 int EnumWindows(ENUMPROC proc, int lParam) { return 1; }
 void *GetForegroundWindow(void) { return NULL; }

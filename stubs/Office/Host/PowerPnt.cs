@@ -2,8 +2,8 @@
 // through the add-in's ProgId), gives it the stand-in Application (Office.dll) with the presentation named on the
 // command line, and plays PowerPoint's part: OnConnection, GetCustomUI, OnAddInsUpdate, OnStartupComplete, the
 // ribbon's buttons and callbacks (version 12 and later) or the add-in's command bar controls (version 11), the
-// slide show, and OnBeginShutdown/OnDisconnection on close. Like Office, it reports a failing add-in call on stderr
-// and goes on.
+// slide show (whose keys pass the thread's keyboard hooks first), and OnBeginShutdown/OnDisconnection on close. Like
+// Office, it reports a failing add-in call on stderr and goes on.
 //   PowerPnt.exe [--version 14.0] [--addin SymeRex.dll] [--class PowerCamPPT.Connect] <presentation>
 using System;
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ namespace PowerPnt
         }
     }
 
-    internal class frmHost : Form, IRibbonUI
+    internal class frmHost : Form, IRibbonUI, IMessageFilter
     {
         private class CAddInInst : COMAddIn
         {
@@ -95,6 +95,35 @@ namespace PowerPnt
             m_tmrState.Interval = 300;
             m_tmrState.Tick += (s, e) => ShowState();
             m_tmrState.Enabled = true;
+            System.Windows.Forms.Application.AddMessageFilter(this);
+        }
+
+        [DllImport("user32.dll")]
+        private static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, UIntPtr dwExtraInfo);
+
+        /// <summary>
+        /// Keys pressed in a show window go through user32 (keybd_event: down, then up with KEYEVENTF_KEYUP), which
+        /// runs the thread's keyboard hooks as Windows does before the window gets them; the window then handles
+        /// them as well.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            bool bUp = (m.Msg == 0x0101 || m.Msg == 0x0105); // WM_KEYUP, WM_SYSKEYUP
+            if ((!bUp && m.Msg != 0x0100 && m.Msg != 0x0104) || m_app == null) // WM_KEYDOWN, WM_SYSKEYDOWN
+            {
+                return false;
+            }
+            Control ctl = Control.FromHandle(m.HWnd);
+            Control ctlTop = (ctl != null) ? ctl.TopLevelControl : null;
+            for (int i = 1; ctlTop != null && i <= m_app.SlideShowWindows.Count; i++)
+            {
+                if (m_app.SlideShowWindows[i].HWND == unchecked((int)ctlTop.Handle.ToInt64()))
+                {
+                    keybd_event((byte)m.WParam.ToInt64(), 0, bUp ? 2u : 0u, UIntPtr.Zero);
+                    break;
+                }
+            }
+            return false;
         }
 
         private Presentation ActivePres
