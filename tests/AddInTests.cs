@@ -1,0 +1,239 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using Extensibility;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.PowerPoint;
+using PowerCamPPT;
+using Xunit;
+
+namespace PowerCam.Tests
+{
+    public class AddInTests
+    {
+        class CAddInInst : COMAddIn
+        {
+            public string ProgId { get { return "PowerCamPPT_v10.Connect"; } }
+        }
+
+        class CControl : IRibbonControl
+        {
+            public CControl(string strId) { Id = strId; }
+            public string Id { get; }
+        }
+
+        static Connect Load(ApplicationClass app)
+        {
+            Connect addIn = new Connect();
+            Array custom = new object[0];
+            addIn.OnConnection(app, ext_ConnectMode.ext_cm_Startup, new CAddInInst(), ref custom);
+            return addIn;
+        }
+
+        static void Unload(Connect addIn)
+        {
+            Array custom = new object[0];
+            addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+        }
+
+        static bool HasControl(CommandBar bar, string strCaption)
+        {
+            try
+            {
+                return bar.Controls[strCaption] != null;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
+        // A1: loading on 2010 puts the record button into the quick-access file and serves the ribbon; on 2003 it
+        // adds the toolbar button and the menu. Unloading takes both away again.
+        [Fact]
+        public void LoadAndUnloadOnBothHostKinds()
+        {
+            Ui.Run(() =>
+            {
+                string strDir = TestDir.Make();
+                string strQat = Path.Combine(strDir, "Microsoft", "Office", "PowerPoint.officeUI");
+                Directory.CreateDirectory(Path.GetDirectoryName(strQat));
+                File.WriteAllText(strQat, "<mso:customUI xmlns:mso=\"http://schemas.microsoft.com/office/2009/07/customui\"><mso:ribbon><mso:qat/></mso:ribbon></mso:customUI>");
+                using (new EnvVar("XDG_DATA_HOME", strDir))
+                {
+                    Connect addIn = Load(new ApplicationClass { Version = "14.0" });
+                    Assert.Contains("idQ=\"fsp10:rec\"", File.ReadAllText(strQat));
+                    XmlDocument ribbon = new XmlDocument();
+                    ribbon.LoadXml(addIn.GetCustomUI("Microsoft.PowerPoint.Presentation"));
+                    Assert.Equal("DalvoTro10", ((XmlElement)ribbon.GetElementsByTagName("tab")[0]).GetAttribute("label"));
+                    string[] aryIds = ribbon.GetElementsByTagName("button").Cast<XmlElement>().Select(e => e.GetAttribute("id")).ToArray();
+                    Assert.Contains("rec", aryIds);
+                    Assert.Contains("mnuMP4", aryIds);
+                    Unload(addIn);
+                    Assert.DoesNotContain("fsp10", File.ReadAllText(strQat));
+                }
+
+                ApplicationClass app11 = new ApplicationClass { Version = "11.0" };
+                Connect addIn11 = Load(app11);
+                Assert.True(HasControl(app11.CommandBars["Standard"], "DalvoTro Record"));
+                Assert.True(HasControl(app11.CommandBars.ActiveMenuBar, "DalvoTro"));
+                Unload(addIn11);
+                Assert.False(HasControl(app11.CommandBars["Standard"], "DalvoTro Record"));
+                Assert.False(HasControl(app11.CommandBars.ActiveMenuBar, "DalvoTro"));
+            });
+        }
+
+        // A7 (the P-chain): Edit unpacks the presentation's project into a temporary folder, runs the editor on it
+        // and deletes the folder afterwards.
+        [Fact]
+        public void EditRunsEditorOnUnpackedProject()
+        {
+            Ui.Run(() =>
+            {
+                string strDir = TestDir.Make();
+                string strPres = Path.Combine(strDir, "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\nAgenda\n");
+                string strEcmx = Path.ChangeExtension(strPres, "ecmx");
+                using (new RegSnapshot("lastOpenedProj", "tokens\\PowerCam"))
+                {
+                    Assert.True(Project.OpenProject(strEcmx));
+                    File.WriteAllText(Path.Combine(Global.ProjectFolder, "rec_1.mp4"), "recorded media");
+                    Global.Fsp.AddFile("rec_1.mp4", 640, 480, 3000, "", 0, 0, "", 10f, 20, "", "");
+                    Global.FspSaveInSingleProj();
+                    Global.FsDeleteFolder(Global.ProjectFolder);
+                }
+
+                string strLog = Path.Combine(strDir, "stubs.log");
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (new EnvVar("PCSTUB_LOG", strLog))
+                {
+                    ApplicationClass app = new ApplicationClass();
+                    app.Presentations.Open(strPres);
+                    Connect addIn = Load(app);
+                    addIn.NotesButton(new CControl("mnuEdit"));
+                    Assert.Empty(boxes.Texts);
+                }
+                string strLine = File.ReadAllLines(strLog).Single();
+                string strPrefix = "fseditor.exe \"" + strEcmx + "\" \"";
+                Assert.StartsWith(strPrefix, strLine);
+                string strTmp = strLine.Substring(strPrefix.Length).TrimEnd('"');
+                Assert.StartsWith(Path.GetTempPath() + "_fsproj_", strTmp);
+                Assert.False(Directory.Exists(strTmp));
+            });
+        }
+
+        // A2: Record on the selected first slide runs the show and records it; each slide change adds a chapter with
+        // the slide's title, and the show's end saves the media and chapters into the presentation's .ecmx.
+        [Fact]
+        public void RecordSlideShowIntoProject()
+        {
+            Ui.Run(() =>
+            {
+                string strDir = TestDir.Make();
+                string strPres = Path.Combine(strDir, "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\nAgenda\nSummary\n");
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (new RegSnapshot("configure", "tokens\\PowerPoint", "tokens\\PowerCam", "lastOpenedProj"))
+                {
+                    FsRegistry.SaveSetting("configure", "chkLowVolDetect", "0");
+                    FsRegistry.SaveSetting("configure", "chkRecPathPromote", "0");
+                    ApplicationClass app = new ApplicationClass();
+                    Presentation pres = app.Presentations.Open(strPres);
+                    Connect addIn = Load(app);
+                    pres.Slides[1].Select();
+                    addIn.NotesButton(new CControl("rec"));
+                    Assert.True(Ui.PumpUntil(() => Global.IsRecording, 30000), "recording did not start");
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Ui.PumpUntil(() => false, 1200);
+                        pres.SlideShowWindow.View.Next();
+                    }
+                    Ui.PumpUntil(() => false, 1200);
+                    pres.SlideShowWindow.View.Exit();
+                    Assert.True(Ui.PumpUntil(() => !Global.IsRecording, 30000), "recording did not stop");
+                    Assert.Empty(boxes.Texts);
+                }
+
+                Global.SingleProjectFile = Path.ChangeExtension(strPres, "ecmx");
+                Global.ProjectFolder = Path.Combine(strDir, "unpacked");
+                Global.ProjectName = "project.fsp";
+                bool bConfirm = false;
+                Assert.True(Global.InitProjectFolder(false, ref bConfirm));
+                Assert.Equal(new[] { "Welcome", "Agenda", "Summary" }, Global.Fsp.IndexList.ConvertAll(i => i.Title));
+                Assert.True(Global.Fsp.IndexList[1].Pos > Global.Fsp.IndexList[0].Pos && Global.Fsp.IndexList[2].Pos > Global.Fsp.IndexList[1].Pos);
+                Assert.NotEmpty(Global.Fsp.FileList);
+                Assert.True(File.Exists(Path.Combine(Global.ProjectFolder, Global.Fsp.FileList[0].strFsPath)));
+            });
+        }
+    }
+
+    /// <summary>
+    /// Sets an environment variable (read by the code under test and inherited by the programs it starts) and puts
+    /// the old value back on Dispose.
+    /// </summary>
+    sealed class EnvVar : IDisposable
+    {
+        readonly string m_strName, m_strOld;
+
+        public EnvVar(string strName, string strValue)
+        {
+            m_strName = strName;
+            m_strOld = Environment.GetEnvironmentVariable(strName);
+            Environment.SetEnvironmentVariable(strName, strValue);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(m_strName, m_strOld);
+        }
+    }
+
+    /// <summary>
+    /// Runs a test body on a UI thread of its own and fails the test when it takes longer than the limit, so that a
+    /// window left open fails the test instead of hanging the run.
+    /// </summary>
+    static class Ui
+    {
+        public static void Run(Action body, int nTimeoutMs = 120000)
+        {
+            Exception error = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    body();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(nTimeoutMs), "the test did not end within " + nTimeoutMs / 1000 + " s");
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            }
+        }
+
+        /// <summary>Pumps this thread's messages until the condition holds or the time is up.</summary>
+        public static bool PumpUntil(Func<bool> condition, int nTimeoutMs)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(nTimeoutMs);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+    }
+}
