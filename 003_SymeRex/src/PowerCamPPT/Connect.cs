@@ -760,29 +760,15 @@ namespace PowerCamPPT
             ExpireDate = PowerCam.Register.CheckExpireDate();
 
             // One-shot timers that move work out of PowerPoint events and the keyboard hook.
-            tmrPrepareAndRecord = new System.Windows.Forms.Timer();
-            tmrPrepareAndRecord.Interval = 500;
-            tmrPrepareAndRecord.Tick += new EventHandler(tmrPrepareAndRecord_Tick);
-            tmrSwitchPenColor = new System.Windows.Forms.Timer();
-            tmrSwitchPenColor.Interval = 100;
-            tmrSwitchPenColor.Tick += new EventHandler(tmrSwitchPenColor_Tick);
-            tmrF10Canvas = new System.Windows.Forms.Timer();
-            tmrF10Canvas.Interval = 100;
-            tmrF10Canvas.Tick += new EventHandler(tmrF10Canvas_Tick);
-            tmrF11Whiteboard = new System.Windows.Forms.Timer();
-            tmrF11Whiteboard.Interval = 100;
-            tmrF11Whiteboard.Tick += new EventHandler(tmrF11Whiteboard_Tick);
-            tmrF12Stop = new System.Windows.Forms.Timer();
-            tmrF12Stop.Interval = 100;
-            tmrF12Stop.Tick += new EventHandler(tmrF12Stop_Tick);
+            tmrPrepareAndRecord = NewTimer(500, new EventHandler(tmrPrepareAndRecord_Tick));
+            tmrSwitchPenColor = NewTimer(100, new EventHandler(tmrSwitchPenColor_Tick));
+            tmrF10Canvas = NewTimer(100, new EventHandler(tmrF10Canvas_Tick));
+            tmrF11Whiteboard = NewTimer(100, new EventHandler(tmrF11Whiteboard_Tick));
+            tmrF12Stop = NewTimer(100, new EventHandler(tmrF12Stop_Tick));
             // Samples the input volume once a second while recording.
-            tmrLowVolTest = new System.Windows.Forms.Timer();
-            tmrLowVolTest.Interval = 1000;
-            tmrLowVolTest.Tick += new EventHandler(tmrLowVolTest_Tick);
+            tmrLowVolTest = NewTimer(1000, new EventHandler(tmrLowVolTest_Tick));
             // Always running: each tick refreshes the touch time while recording.
-            tmrTouch = new System.Windows.Forms.Timer();
-            tmrTouch.Interval = 1000;
-            tmrTouch.Tick += new EventHandler(tmrTouch_Tick);
+            tmrTouch = NewTimer(1000, new EventHandler(tmrTouch_Tick));
             tmrTouch.Enabled = true;
 
             PptApp.PresentationClose += new EApplication_PresentationCloseEventHandler(PptApp_PresentationClose);
@@ -839,6 +825,17 @@ namespace PowerCamPPT
                 m_menuHelp = AddMenuButton(menuBar, "mnuHelp", "Help", new _CommandBarButtonEvents_ClickEventHandler(m_menuHelp_Click));
                 m_menuAbout = AddMenuButton(menuBar, "mnuAbout", "About", new _CommandBarButtonEvents_ClickEventHandler(m_menuAbout_Click));
             }
+        }
+
+        /// <summary>
+        /// A stopped timer with its interval and Tick handler.
+        /// </summary>
+        private static System.Windows.Forms.Timer NewTimer(int nInterval, EventHandler tick)
+        {
+            System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
+            tmr.Interval = nInterval;
+            tmr.Tick += tick;
+            return tmr;
         }
 
         /// <summary>
