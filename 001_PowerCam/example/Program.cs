@@ -39,7 +39,7 @@ namespace PowerCamExample
                     frmArea.SetWndRect(rc[0] - 8, rc[1] - 8, rc[2] + 8, rc[3] + 8);
                     frmArea.Show();
                     Console.WriteLine("Frame window " + frmArea.Bounds + " around (" + string.Join(", ", rc) + ")");
-                    MessageBox.Show(Lang.GetResource("frmMonitorArea", "msgClose", "OK closes the red frame."), Global.MsgTitle);
+                    MessageBox.Show(Lang.GetResource("frmMonitorArea", "msgClose", ""), Global.MsgTitle);
                     frmArea.Close();
                     break;
                 case "frmSetPos":

@@ -686,7 +686,7 @@ namespace PowerCam
             {
                 FsApi.EncoderCloseDevice();
                 FsDeleteFolder(m_strRecFolder);
-                MessageBox.Show(Lang.GetResource("frmCommon", "msgStartRecordFail", "Failed to start recording!"), MsgTitle);
+                MessageBox.Show(Lang.GetResource("frmCommon", "msgStartRecordFail", ""), MsgTitle);
                 return false;
             }
 
@@ -729,7 +729,7 @@ namespace PowerCam
             string strFsFile = ProjectFolder + "\\" + Path.GetFileName(m_strRecFsFile);
             if (!FsMoveFile(m_strRecFsFile, strFsFile, true))
             {
-                MessageBox.Show(Lang.GetResource("frmCommon", "msgSaveRecordFail", "Failed to save the recording!") + " (" + m_strRecFsFile + ")", MsgTitle);
+                MessageBox.Show(Lang.GetResource("frmCommon", "msgSaveRecordFail", "") + " (" + m_strRecFsFile + ")", MsgTitle);
                 return;
             }
             string strVideoFile = "";

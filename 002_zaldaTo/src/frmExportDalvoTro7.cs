@@ -96,7 +96,7 @@ namespace zaldaTo
             }
             this.m_strCancel = Lang.GetResource("frmCommon", "msgCancel", "");
             this.m_strExit = Lang.GetResource("frmCommon", "btnExit", "");
-            this.m_strConvertDalvoTro7 = Lang.GetResource(this.Name, "txtConvertDalvoTro7", "Converting to DalvoTro7");
+            this.m_strConvertDalvoTro7 = Lang.GetResource(this.Name, "txtConvertDalvoTro7", "");
             Lang.FormCultureLanguage(this);
             this.lPath.Text += " " + this.m_strDalvoTro7Folder;
             // As in frmExportDalvoTro9: the conversion holds the UI thread, so it starts from the
@@ -125,7 +125,7 @@ namespace zaldaTo
             this.cmdCancel.Text = this.m_strExit;
             if (bSuccess)
             {
-                MessageBox.Show(this, Lang.GetResource(this.Name, "msgExportDalvoTro7Success", "The DalvoTro7 package has been saved."));
+                MessageBox.Show(this, Lang.GetResource(this.Name, "msgExportDalvoTro7Success", ""));
                 base.Close();
             }
             else
