@@ -2,7 +2,7 @@
 # Makes the certificate of the getFolder stand-in (upload_server.py) and makes Mono trust it:
 # a self-signed CA and a server certificate for localhost / 127.0.0.1 signed by it, in cert/
 # beside this script; the CA goes into the system store (update-ca-certificates) and into
-# Mono's (cert-sync). Run as root, once, before the server starts.
+# Mono's (cert-sync). Run as root in each checkout (cert/ is git-ignored), before the server starts.
 set -e
 dir="$(cd "$(dirname "$0")" && pwd)/cert"
 mkdir -p "$dir"
