@@ -95,7 +95,7 @@ namespace PowerCam
             Lang.FormCultureLanguage(this);
             this.Text = Global.MsgTitle;
             lName.Text = Global.MsgTitle;
-            lVersion.Text = Lang.GetResource(this.Name, "msgVersion", "Version %s").Replace("%s", typeof(frmAbout).Assembly.GetName().Version.ToString());
+            lVersion.Text = Lang.GetResource(this.Name, "msgVersion", "Version %s").Replace("%s", typeof(frmAbout).Assembly.GetName().Version.ToString(3));
 
             int nExpireDate = Register.CheckExpireDate();
             if (nExpireDate == 9999)
