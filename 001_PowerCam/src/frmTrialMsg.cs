@@ -4,17 +4,14 @@ using System.Windows.Forms;
 namespace PowerCam
 {
     /// <summary>
-    /// Trial notice shown before recording when the trial is over. OK goes on with the trial
-    /// version, Cancel stops; Register runs the registration and ends with OK once the copy is
-    /// registered. "Don't show again" clears configure\chkTrialPromote.
+    /// Trial notice shown before recording when the trial is over. Register runs the registration
+    /// and ends with OK once the copy is registered; every other way out is Cancel.
     /// </summary>
     public class frmTrialMsg : Form
     {
         private System.ComponentModel.IContainer components = null;
         private Label lMsg;
-        private CheckBox chkPrompt;
         private Button cmdRegister;
-        private Button cmdOK;
         private Button cmdCancel;
 
         protected override void Dispose(bool disposing)
@@ -29,9 +26,7 @@ namespace PowerCam
         private void InitializeComponent()
         {
             this.lMsg = new System.Windows.Forms.Label();
-            this.chkPrompt = new System.Windows.Forms.CheckBox();
             this.cmdRegister = new System.Windows.Forms.Button();
-            this.cmdOK = new System.Windows.Forms.Button();
             this.cmdCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
@@ -42,42 +37,23 @@ namespace PowerCam
             this.lMsg.Size = new System.Drawing.Size(336, 60);
             this.lMsg.TabIndex = 0;
             // 
-            // chkPrompt
-            // 
-            this.chkPrompt.AutoSize = true;
-            this.chkPrompt.Location = new System.Drawing.Point(12, 78);
-            this.chkPrompt.Name = "chkPrompt";
-            this.chkPrompt.TabIndex = 1;
-            this.chkPrompt.Text = "Don't show this message again";
-            this.chkPrompt.UseVisualStyleBackColor = true;
-            // 
             // cmdRegister
             // 
-            this.cmdRegister.Location = new System.Drawing.Point(12, 106);
+            this.cmdRegister.Location = new System.Drawing.Point(142, 78);
             this.cmdRegister.Name = "cmdRegister";
             this.cmdRegister.Size = new System.Drawing.Size(100, 25);
-            this.cmdRegister.TabIndex = 2;
+            this.cmdRegister.TabIndex = 1;
             this.cmdRegister.Text = "Register";
             this.cmdRegister.UseVisualStyleBackColor = true;
             this.cmdRegister.Click += new System.EventHandler(this.cmdRegister_Click);
             // 
-            // cmdOK
-            // 
-            this.cmdOK.Location = new System.Drawing.Point(142, 106);
-            this.cmdOK.Name = "cmdOK";
-            this.cmdOK.Size = new System.Drawing.Size(100, 25);
-            this.cmdOK.TabIndex = 3;
-            this.cmdOK.Text = "Continue trial";
-            this.cmdOK.UseVisualStyleBackColor = true;
-            this.cmdOK.Click += new System.EventHandler(this.cmdOK_Click);
-            // 
             // cmdCancel
             // 
             this.cmdCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.cmdCancel.Location = new System.Drawing.Point(248, 106);
+            this.cmdCancel.Location = new System.Drawing.Point(248, 78);
             this.cmdCancel.Name = "cmdCancel";
             this.cmdCancel.Size = new System.Drawing.Size(100, 25);
-            this.cmdCancel.TabIndex = 4;
+            this.cmdCancel.TabIndex = 2;
             this.cmdCancel.Text = "Cancel";
             this.cmdCancel.UseVisualStyleBackColor = true;
             // 
@@ -86,11 +62,9 @@ namespace PowerCam
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.cmdCancel;
-            this.ClientSize = new System.Drawing.Size(360, 143);
+            this.ClientSize = new System.Drawing.Size(360, 115);
             this.Controls.Add(this.cmdCancel);
-            this.Controls.Add(this.cmdOK);
             this.Controls.Add(this.cmdRegister);
-            this.Controls.Add(this.chkPrompt);
             this.Controls.Add(this.lMsg);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
@@ -114,16 +88,7 @@ namespace PowerCam
         {
             Lang.FormCultureLanguage(this);
             this.Text = Global.MsgTitle;
-            ShowExpireState();
-        }
-
-        private void ShowExpireState()
-        {
-            int nExpireDate = Register.CheckExpireDate();
-            if (nExpireDate >= 0 && nExpireDate != 9999)
-                lMsg.Text = Lang.GetResource(this.Name, "msgDaysLeft", "%s days are left in the trial.").Replace("%s", nExpireDate.ToString());
-            else
-                lMsg.Text = Lang.GetResource(this.Name, "msgExpired", "The trial period is over. Register to use the full version, or go on with the trial version.");
+            lMsg.Text = Lang.GetResource(this.Name, "msgExpired", "The trial period is over. Please register to go on recording.");
         }
 
         /// <summary>
@@ -149,19 +114,7 @@ namespace PowerCam
                 Global.IsExpired = false;
                 this.DialogResult = DialogResult.OK;
                 this.Close();
-                return;
             }
-            ShowExpireState();
-        }
-
-        private void cmdOK_Click(object sender, EventArgs e)
-        {
-            if (chkPrompt.Checked)
-            {
-                FsRegistry.SaveSetting("configure", "chkTrialPromote", "0");
-            }
-            this.DialogResult = DialogResult.OK;
-            this.Close();
         }
     }
 }

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Extensibility;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.PowerPoint;
+using PowerCamPPT;
+using Xunit;
+
+namespace PowerCam.Tests
+{
+    /// <summary>
+    /// On a trial that ended 31 days after install, the add-in's gates (A2 record, A11 MP4 publish, A16 register)
+    /// and zaldaTo's own stay closed.
+    /// </summary>
+    public class TrialGateTests
+    {
+        class CAddInInst : COMAddIn
+        {
+            public string ProgId { get { return "PowerCamPPT_v10.Connect"; } }
+        }
+
+        class CControl : IRibbonControl
+        {
+            public CControl(string strId) { Id = strId; }
+            public string Id { get; }
+        }
+
+        class CRibbon : IRibbonUI
+        {
+            public void Invalidate() { }
+            public void InvalidateControl(string ControlID) { }
+        }
+
+        /// <summary>
+        /// Ends the trial as TrialRules does (install date 31 days back) and puts the machine's trial file back on
+        /// Dispose.
+        /// </summary>
+        sealed class ExpiredTrial : IDisposable
+        {
+            readonly string m_strIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SymeRex", "PowerCam", "RegData_v10.ini");
+            readonly byte[] m_abOld;
+
+            public ExpiredTrial()
+            {
+                m_abOld = File.Exists(m_strIni) ? File.ReadAllBytes(m_strIni) : null;
+                Global.FsDeleteFile(m_strIni);
+                Register.SetInstallDate(DateTime.Now.AddDays(-31).ToString("yyyy/M/d"));
+                Assert.Equal(-1, Register.CheckExpireDate());
+            }
+
+            public void Dispose()
+            {
+                if (m_abOld != null)
+                    File.WriteAllBytes(m_strIni, m_abOld);
+                else
+                    Global.FsDeleteFile(m_strIni);
+            }
+        }
+
+        static Connect Load(ApplicationClass app)
+        {
+            Connect addIn = new Connect();
+            Array custom = new object[0];
+            addIn.OnConnection(app, ext_ConnectMode.ext_cm_Startup, new CAddInInst(), ref custom);
+            return addIn;
+        }
+
+        // A2: Record on an expired trial shows the trial dialog; Register there is refused, and closing the dialog
+        // records nothing.
+        [Fact]
+        public void ExpiredTrialRecordsNothing()
+        {
+            Ui.Run(() =>
+            {
+                string strDir = TestDir.Make();
+                string strPres = Path.Combine(strDir, "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\nAgenda\n");
+                string strLog = Path.Combine(strDir, "stubs.log");
+                bool bDialogSeen = false;
+                using (ExpiredTrial trial = new ExpiredTrial())
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (new RegSnapshot("configure", "tokens\\PowerPoint"))
+                using (new EnvVar("PCSTUB_LOG", strLog))
+                using (System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer { Interval = 300 })
+                {
+                    FsRegistry.SaveSetting("configure", "chkLowVolDetect", "0");
+                    tmr.Tick += (s, e) =>
+                    {
+                        Form frm = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "frmTrialMsg" && f.Visible);
+                        if (frm == null)
+                            return;
+                        // First Register (register.exe refuses, the dialog stays), then Cancel.
+                        string strButton = bDialogSeen ? "cmdCancel" : "cmdRegister";
+                        bDialogSeen = true;
+                        Button btn = frm.Controls.OfType<Button>().Single(b => b.Name == strButton);
+                        frm.BeginInvoke(new Action(() => btn.PerformClick()));
+                    };
+                    tmr.Start();
+                    ApplicationClass app = new ApplicationClass();
+                    Presentation pres = app.Presentations.Open(strPres);
+                    Connect addIn = Load(app);
+                    pres.Slides[1].Select();
+                    addIn.NotesButton(new CControl("rec"));
+                    Assert.False(Ui.PumpUntil(() => Global.IsRecording, 3000), "an expired trial recorded");
+                    Assert.Empty(boxes.Texts);
+                }
+                Assert.True(bDialogSeen);
+                Assert.Equal("register.exe \"register\"", File.ReadAllLines(strLog).Single());
+                Assert.False(File.Exists(Path.ChangeExtension(strPres, "ecmx")));
+            });
+        }
+
+        // A11: MP4 publishing on an expired trial is refused by the add-in before zaldaTo starts, and by zaldaTo
+        // when it is started directly.
+        [Fact]
+        public void ExpiredTrialPublishesNoMp4()
+        {
+            Ui.Run(() =>
+            {
+                string strDir = TestDir.Make();
+                string strPres = Path.Combine(strDir, "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\n");
+                string strEcmx = Path.ChangeExtension(strPres, "ecmx");
+                using (new RegSnapshot("lastOpenedProj", "tokens\\PowerCam"))
+                {
+                    Assert.True(Project.OpenProject(strEcmx));
+                    File.WriteAllText(Path.Combine(Global.ProjectFolder, "rec_1.mp4"), "recorded media");
+                    Global.Fsp.AddFile("rec_1.mp4", 640, 480, 3000, "", 0, 0, "", 10f, 20, "", "");
+                    Global.FspSaveInSingleProj();
+                    Global.FsDeleteFolder(Global.ProjectFolder);
+                }
+
+                string strExpired = Lang.GetResource("frmRegMp4", "msgExpired", "");
+                using (ExpiredTrial trial = new ExpiredTrial())
+                {
+                    using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                    {
+                        ApplicationClass app = new ApplicationClass();
+                        app.Presentations.Open(strPres);
+                        Load(app).NotesButton(new CControl("mnuMP4"));
+                        Assert.Equal(new[] { strExpired }, boxes.Texts);
+                    }
+                    using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                    {
+                        typeof(zaldaTo.frmExportMp4).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "fs2mp4", strDir, strEcmx } });
+                        Assert.Equal(new[] { strExpired }, boxes.Texts);
+                    }
+                }
+                Assert.False(Directory.Exists(strEcmx + ".mp4"));
+            });
+        }
+
+        // A16: Register runs the registration program, which refuses: the copy stays unregistered and no key is
+        // written.
+        [Fact]
+        public void RegisterIsRefused()
+        {
+            Ui.Run(() =>
+            {
+                string strDir = TestDir.Make();
+                string strPres = Path.Combine(strDir, "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\n");
+                string strLog = Path.Combine(strDir, "stubs.log");
+                using (ExpiredTrial trial = new ExpiredTrial())
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (new EnvVar("PCSTUB_LOG", strLog))
+                {
+                    ApplicationClass app = new ApplicationClass();
+                    app.Presentations.Open(strPres);
+                    Connect addIn = Load(app);
+                    addIn.Ribbon_onLoad(new CRibbon());
+                    addIn.NotesButton(new CControl("mnuRegister"));
+                    Assert.True(addIn.GetRegisterVisible(new CControl("mnuRegister")));
+                    Assert.Equal(-1, Register.CheckExpireDate());
+                    Assert.Equal("", Register.ReadKey());
+                    Assert.Equal("", Register.ReadRegINI("activekey"));
+                    Assert.Empty(boxes.Texts);
+                }
+                Assert.Equal("register.exe \"register\"", File.ReadAllLines(strLog).Single());
+            });
+        }
+    }
+}
