@@ -40,6 +40,23 @@ namespace PowerCam.Tests
     }
 
     /// <summary>
+    /// Keeps the machine-wide trial file (RegData_v10.ini under CommonApplicationData) and puts it back on Dispose.
+    /// </summary>
+    sealed class TrialFile : IDisposable
+    {
+        public static readonly string Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SymeRex", "PowerCam", "RegData_v10.ini");
+        readonly byte[] m_abOld = System.IO.File.Exists(Path) ? System.IO.File.ReadAllBytes(Path) : null;
+
+        public void Dispose()
+        {
+            if (m_abOld != null)
+                System.IO.File.WriteAllBytes(Path, m_abOld);
+            else
+                Global.FsDeleteFile(Path);
+        }
+    }
+
+    /// <summary>
     /// Closes every message box the code under test shows on this thread, as a user clicking it
     /// away would, and keeps its text: an unexpected one then fails the test instead of hanging it.
     /// </summary>

@@ -45,10 +45,9 @@ namespace PowerCam.Tests
         [Fact]
         public void TrialRules()
         {
-            string strIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SymeRex", "PowerCam", "RegData_v10.ini");
-            byte[] abOld = File.Exists(strIni) ? File.ReadAllBytes(strIni) : null;
+            string strIni = TrialFile.Path;
             using MsgBoxCatcher boxes = new MsgBoxCatcher();
-            try
+            using (new TrialFile())
             {
                 Global.FsDeleteFile(strIni);
                 Assert.Equal(30, Register.CheckExpireDate());
@@ -70,13 +69,6 @@ namespace PowerCam.Tests
                 File.WriteAllLines(strIni, File.ReadAllLines(strIni).Where(s => !s.StartsWith("DateP5=") && !s.StartsWith("LastDate5=")).ToArray());
                 Assert.True(Register.CheckExpireDate() < 0);
                 Assert.Empty(boxes.Texts);
-            }
-            finally
-            {
-                if (abOld != null)
-                    File.WriteAllBytes(strIni, abOld);
-                else
-                    Global.FsDeleteFile(strIni);
             }
         }
     }

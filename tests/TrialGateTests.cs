@@ -33,30 +33,14 @@ namespace PowerCam.Tests
             public void InvalidateControl(string ControlID) { }
         }
 
-        /// <summary>
-        /// Ends the trial as TrialRules does (install date 31 days back) and puts the machine's trial file back on
-        /// Dispose.
-        /// </summary>
-        sealed class ExpiredTrial : IDisposable
+        /// <summary>Ends the trial as TrialRules does (install date 31 days back); Dispose puts the trial file back.</summary>
+        static TrialFile ExpiredTrial()
         {
-            readonly string m_strIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SymeRex", "PowerCam", "RegData_v10.ini");
-            readonly byte[] m_abOld;
-
-            public ExpiredTrial()
-            {
-                m_abOld = File.Exists(m_strIni) ? File.ReadAllBytes(m_strIni) : null;
-                Global.FsDeleteFile(m_strIni);
-                Register.SetInstallDate(DateTime.Now.AddDays(-31).ToString("yyyy/M/d"));
-                Assert.Equal(-1, Register.CheckExpireDate());
-            }
-
-            public void Dispose()
-            {
-                if (m_abOld != null)
-                    File.WriteAllBytes(m_strIni, m_abOld);
-                else
-                    Global.FsDeleteFile(m_strIni);
-            }
+            TrialFile trial = new TrialFile();
+            Global.FsDeleteFile(TrialFile.Path);
+            Register.SetInstallDate(DateTime.Now.AddDays(-31).ToString("yyyy/M/d"));
+            Assert.Equal(-1, Register.CheckExpireDate());
+            return trial;
         }
 
         static Connect Load(ApplicationClass app)
@@ -79,7 +63,7 @@ namespace PowerCam.Tests
                 File.WriteAllText(strPres, "Welcome\nAgenda\n");
                 string strLog = Path.Combine(strDir, "stubs.log");
                 bool bDialogSeen = false;
-                using (ExpiredTrial trial = new ExpiredTrial())
+                using (ExpiredTrial())
                 using (MsgBoxCatcher boxes = new MsgBoxCatcher())
                 using (new RegSnapshot("configure", "tokens\\PowerPoint"))
                 using (new EnvVar("PCSTUB_LOG", strLog))
@@ -133,7 +117,7 @@ namespace PowerCam.Tests
                 }
 
                 string strExpired = Lang.GetResource("frmRegMp4", "msgExpired", "");
-                using (ExpiredTrial trial = new ExpiredTrial())
+                using (ExpiredTrial())
                 {
                     using (MsgBoxCatcher boxes = new MsgBoxCatcher())
                     {
@@ -163,7 +147,7 @@ namespace PowerCam.Tests
                 string strPres = Path.Combine(strDir, "talk.pptx");
                 File.WriteAllText(strPres, "Welcome\n");
                 string strLog = Path.Combine(strDir, "stubs.log");
-                using (ExpiredTrial trial = new ExpiredTrial())
+                using (ExpiredTrial())
                 using (MsgBoxCatcher boxes = new MsgBoxCatcher())
                 using (new EnvVar("PCSTUB_LOG", strLog))
                 {
