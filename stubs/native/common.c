@@ -874,6 +874,18 @@ int length_ms(const char *path)
     return ms > 0 ? ms : 0;
 }
 
+int media_tag(const char *path, int *ver, int *ect)
+{
+    char t[16] = {0};
+    FILE *f = empty(path) ? NULL : fopen(path, "rb");
+    if (!f)
+        return -1;
+    int ok = fseek(f, -15, SEEK_END) == 0 && fread(t, 1, 15, f) == 15 &&
+             sscanf(t, "FSMEDIA %4x %1d\n", ver, ect) == 2;
+    fclose(f);
+    return ok ? 0 : 1;
+}
+
 void screen_size(int *w, int *h)
 {
     static int sw = 1024, sh = 768, done;

@@ -116,6 +116,15 @@ void args_free(args *a);
 int timeline_args(args *a, const seg *s, int n, const char *dir, int b, int e, int w, int h,
                   const int *area, char **graph);
 
+/* The stand-in's media (.fs, an mp4) end in a tag, an mp4 "free" box of MEDIA_TAG_LEN
+ * bytes whose text is "FSMEDIA <format version, 4 hex digits> <encryption state>\n"
+ * (written by the recorder; fsECT.exe resets the state). An old media file made by hand
+ * can be that text alone, e.g. printf 'FSMEDIA 0605 1\n' > media.fs.
+ * media_tag: 0 with *ver and *ect read from the tag, 1 when the file has none, -1 when it
+ * can't be opened. */
+#define MEDIA_TAG_LEN 23
+int media_tag(const char *path, int *ver, int *ect);
+
 /* The X screen's size (libX11, loaded when first needed); 1024x768 without a display. */
 void screen_size(int *w, int *h);
 

@@ -1,7 +1,7 @@
 /* Stand-in for fsLib.dll: the project container (.ecmx, format in common.h), which
  * really stores the project file, its pictures, index, music, images and media and
  * gives them back; the free tag of a project; the encryption state of a media file
- * (the stand-in's media have none). */
+ * (from the tag the stand-in's media end in). */
 #include "common.h"
 #include <stdio.h>
 #include <stdlib.h>
@@ -89,14 +89,12 @@ int GetFreeTag(const wchar16 *wproj)
     return r;
 }
 
-/* 0 = not encrypted, -1 = the file can't be opened. */
+/* The encryption state of a media file, from its tag (common.h): 1 = to be reset with
+ * fsECT.exe, 0 = not encrypted (also a file with no tag), -1 = the file can't be opened. */
 int GetECTState(const wchar16 *wpath)
 {
     char *p = upath(wpath);
-    FILE *f = empty(p) ? NULL : fopen(p, "rb");
+    int ver, ect = 0, r = media_tag(p, &ver, &ect);
     free(p);
-    if (!f)
-        return -1;
-    fclose(f);
-    return 0;
+    return r < 0 ? -1 : (r == 0 ? ect : 0);
 }

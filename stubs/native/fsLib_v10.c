@@ -26,15 +26,14 @@ int MixerSet(int n, int v)
     return 1;
 }
 
-/* The header version of a media file (major version in the high byte): the stand-in's
- * media are version 10; -1 when the file can't be opened. */
+/* The format version of a media file, from its tag (common.h; major version in the high
+ * byte): 0 when it carries none, -1 when the file can't be opened. */
 int GetFileFormatVersion(const wchar16 *wpath)
 {
     char *p = upath(wpath);
-    struct stat st;
-    int r = (p && stat(p, &st) == 0 && S_ISREG(st.st_mode)) ? 0x0A00 : -1;
+    int ver = 0, ect, r = media_tag(p, &ver, &ect);
     free(p);
-    return r;
+    return r < 0 ? -1 : (r == 0 ? ver : 0);
 }
 
 int GetLength(const wchar16 *wpath)

@@ -2,9 +2,10 @@
  * plain: one camera ("Camera 1") and one microphone ("Microphone 1") that are always
  * there and never muted. The recorder writes placeholder media, in real time, at the
  * paths it is given, by handing on to Debian's ffmpeg: the screen media (a grey frame
- * of the capture area's size with the microphone's hiss), the camera video when asked
- * (a dark frame of the project's camera size) and a cursor track; it reports the
- * elapsed milliseconds. A test recording writes 16 kHz mono 16-bit raw sound. */
+ * of the capture area's size with the microphone's hiss, ending in the media tag of
+ * common.h: version 10, not encrypted), the camera video when asked (a dark frame of
+ * the project's camera size) and a cursor track; it reports the elapsed milliseconds.
+ * A test recording writes 16 kHz mono 16-bit raw sound. */
 #include "common.h"
 #include <stdio.h>
 #include <stdlib.h>
@@ -319,6 +320,13 @@ int EncoderStop(int skip)
     }
     if (stat(f_fs, &st) != 0 || st.st_size == 0)
         return -1;
+    /* The media's tag (common.h): version 10, not encrypted. */
+    FILE *f = fopen(f_fs, "ab");
+    if (f)
+    {
+        fprintf(f, "%c%c%c%cfreeFSMEDIA %04X %d\n", 0, 0, 0, MEDIA_TAG_LEN, 0x0A00, 0);
+        fclose(f);
+    }
     return rec_len;
 }
 
