@@ -125,7 +125,8 @@ int GetPlayTestTime(void)
     return (int)ms;
 }
 
-static int upload_done = 1;
+/* Unfinished until UploadDumpFile has run. */
+static int upload_done;
 
 void UploadDumpFile(const wchar16 *dump, const wchar16 *sn, const wchar16 *user,
                     const wchar16 *email, const wchar16 *phone, const wchar16 *ver)
