@@ -1,11 +1,12 @@
 /* Stand-in for fsRecorder_v10.dll, the recorder and its devices. The devices are
- * plain: one camera ("Camera 1") and one microphone ("Microphone 1") that are always
- * there and never muted. The recorder writes placeholder media, in real time, at the
- * paths it is given, by handing on to Debian's ffmpeg: the screen media (a grey frame
- * of the capture area's size with the microphone's hiss, ending in the media tag of
- * common.h: version 10, not encrypted), the camera video when asked (a dark frame of
- * the project's camera size) and a cursor track; it reports the elapsed milliseconds.
- * A test recording writes 16 kHz mono 16-bit raw sound. */
+ * plain: one camera ("Camera 1") and two microphones, "Microphone 1", which hears a
+ * room's hiss, and "Microphone 2 (silent)", which hears nothing (level 0); they are
+ * always there and never muted. The recorder writes placeholder media, in real time, at
+ * the paths it is given, by handing on to Debian's ffmpeg: the screen media (a grey frame
+ * of the capture area's size with the microphone's sound, ending in the media tag of
+ * common.h: version 10, not encrypted), the camera video when asked (a dark frame of the
+ * project's camera size) and a cursor track; it reports the elapsed milliseconds. A test
+ * recording writes 16 kHz mono 16-bit raw sound. */
 #include "common.h"
 #include <stdio.h>
 #include <stdlib.h>
@@ -17,6 +18,7 @@
 #define CAMERA "Camera 1"
 #define CAMERA_SIZES "160x120 240x180 320x240 640x480 1280x720"
 #define MIC "Microphone 1"
+#define SILENT_MIC "Microphone 2 (silent)"
 
 static char video_dev[256] = CAMERA, audio_dev[256] = MIC;
 static int dev_open, suppression, sys_audio, yellow_bg, fps = 10, keyint = 3;
@@ -51,7 +53,14 @@ int fsQueryVideoDevice(wchar16 *buf, int n)
 
 int fsQueryAudioDevice(wchar16 *buf, int n)
 {
-    return put16(MIC "\t", buf, n);
+    put16(MIC "\t\n" SILENT_MIC "\t", buf, n);
+    return 2;
+}
+
+/* 1 when a microphone is set and it hears the room. */
+static int heard(void)
+{
+    return audio_dev[0] && strcmp(audio_dev, SILENT_MIC) != 0;
 }
 
 static void set_dev(char *dev, const wchar16 *name)
@@ -88,7 +97,7 @@ int fsResetAVDevice(void)
 /* -1 no usable microphone, 1 the camera set is not there, 3 all open. */
 static int open_devices(void)
 {
-    if (strcmp(audio_dev, MIC) != 0)
+    if (strcmp(audio_dev, MIC) != 0 && strcmp(audio_dev, SILENT_MIC) != 0)
         return -1;
     dev_open = 1;
     return (video_dev[0] && strcmp(video_dev, CAMERA) != 0) ? 1 : 3;
@@ -128,7 +137,7 @@ int EncoderCloseDevice(void)
 /* The open microphone's input level, 0..100: a room's hiss with a voice now and then. */
 int GetAudioVolume(void)
 {
-    if (!audio_dev[0] || !(dev_open || recording || testing))
+    if (!heard() || !(dev_open || recording || testing))
         return 0;
     return 20 + rand() % 40;
 }
@@ -247,7 +256,7 @@ int EncoderStart(int time)
     arg(&rec_args, "-f");
     arg(&rec_args, "lavfi");
     arg(&rec_args, "-i");
-    arg(&rec_args, audio_dev[0] ? "anoisesrc=a=0.02:r=48000:c=pink" : "anullsrc=r=48000:cl=mono");
+    arg(&rec_args, heard() ? "anoisesrc=a=0.02:r=48000:c=pink" : "anullsrc=r=48000:cl=mono");
     if (!empty(f_video))
     {
         camera_size(&cw, &ch);
@@ -352,7 +361,7 @@ int StopTestRecordAudio(void)
         return 0;
     for (long i = 0; i < (long)test_len * 16; i++)
     {
-        int16_t s = (int16_t)(rand() % 1200 - 600);
+        int16_t s = heard() ? (int16_t)(rand() % 1200 - 600) : 0;
         fwrite(&s, 2, 1, f);
     }
     fclose(f);
