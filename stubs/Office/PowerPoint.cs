@@ -98,6 +98,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         int Count { get; }
         Slide this[object Index] { get; }
+        SlideRange Range(object Index);
     }
 
     public interface Slide
@@ -172,6 +173,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         int Count { get; }
         int SlideIndex { get; }
+        void Select();
     }
 
     public interface SlideShowSettings

@@ -166,7 +166,7 @@ namespace Microsoft.Office.Interop.PowerPoint
             m_app.m_activePres = pres;
             if (pres.m_listSlides.Count > 0)
             {
-                pres.m_window.m_nSelected = 1;
+                pres.m_window.m_listSelected.Add(1);
             }
             m_app.RaisePresentationOpen(pres);
             m_app.RaiseWindowActivate(pres);
@@ -396,6 +396,19 @@ namespace Microsoft.Office.Interop.PowerPoint
                 return m_pres.m_listSlides[(int)Index - 1];
             }
         }
+
+        /// <summary>
+        /// The slides of Index, one slide number or an array of them.
+        /// </summary>
+        public SlideRange Range(object Index)
+        {
+            int[] aryIndex = (Index is int) ? new int[] { (int)Index } : Index as int[];
+            if (aryIndex == null || Array.Exists(aryIndex, i => i < 1 || i > Count))
+            {
+                throw new ArgumentException("Slides.Range : Integer out of range.");
+            }
+            return new CSlideRange(m_pres, new List<int>(aryIndex));
+        }
     }
 
     internal class CSlide : Slide
@@ -434,11 +447,11 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
 
         /// <summary>
-        /// Selects this slide in the presentation's document window.
+        /// Selects this slide, and only this one, in the presentation's document window.
         /// </summary>
         public void Select()
         {
-            m_pres.m_window.m_nSelected = SlideIndex;
+            m_pres.m_window.m_listSelected = new List<int> { SlideIndex };
         }
 
         internal void Draw(Graphics g, Rectangle rc, Color clrBack, Color clrText)
@@ -631,13 +644,13 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
     }
 
-    internal class CDocumentWindow : DocumentWindow, Selection, SlideRange
+    internal class CDocumentWindow : DocumentWindow, Selection
     {
         private CPresentation m_pres;
         /// <summary>
-        /// Index of the selected slide; 0 when none is selected.
+        /// Indexes of the selected slides, as the slide pane can select several.
         /// </summary>
-        internal int m_nSelected = 0;
+        internal List<int> m_listSelected = new List<int>();
 
         public CDocumentWindow(CPresentation pres)
         {
@@ -651,24 +664,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         public SlideRange SlideRange
         {
-            get { return this; }
-        }
-
-        public int Count
-        {
-            get { return (m_nSelected > 0) ? 1 : 0; }
-        }
-
-        public int SlideIndex
-        {
-            get
-            {
-                if (m_nSelected == 0)
-                {
-                    throw new COMException("SlideRange.SlideIndex : No slide is selected.");
-                }
-                return m_nSelected;
-            }
+            get { return new CSlideRange(m_pres, m_listSelected); }
         }
 
         /// <summary>
@@ -687,6 +683,43 @@ namespace Microsoft.Office.Interop.PowerPoint
             {
                 frm.Activate();
             }
+        }
+    }
+
+    internal class CSlideRange : SlideRange
+    {
+        private CPresentation m_pres;
+        private List<int> m_listIndex;
+
+        public CSlideRange(CPresentation pres, List<int> listIndex)
+        {
+            m_pres = pres;
+            m_listIndex = listIndex;
+        }
+
+        public int Count
+        {
+            get { return m_listIndex.Count; }
+        }
+
+        public int SlideIndex
+        {
+            get
+            {
+                if (m_listIndex.Count != 1)
+                {
+                    throw new COMException("SlideRange.SlideIndex : This member can only be accessed for a single slide.");
+                }
+                return m_listIndex[0];
+            }
+        }
+
+        /// <summary>
+        /// Makes these slides the selection of the presentation's document window.
+        /// </summary>
+        public void Select()
+        {
+            m_pres.m_window.m_listSelected = new List<int>(m_listIndex);
         }
     }
 

@@ -2,8 +2,9 @@
 // through the add-in's ProgId), gives it the stand-in Application (Office.dll) with the presentation named on the
 // command line, and plays PowerPoint's part: OnConnection, GetCustomUI, OnAddInsUpdate, OnStartupComplete, the
 // ribbon's buttons and callbacks (version 12 and later) or the add-in's command bar controls (version 11), the
-// slide show (whose keys pass the thread's keyboard hooks first), and OnBeginShutdown/OnDisconnection on close. Like
-// Office, it reports a failing add-in call on stderr and goes on.
+// slide list (where, as in PowerPoint's slide pane, several slides can be selected with Ctrl or Shift), the slide show
+// (whose keys pass the thread's keyboard hooks first), and OnBeginShutdown/OnDisconnection on close. Like Office, it
+// reports a failing add-in call on stderr and goes on.
 //   PowerPnt.exe [--version 14.0] [--addin SymeRex.dll] [--class PowerCamPPT.Connect] <presentation>
 using System;
 using System.Collections.Generic;
@@ -79,7 +80,16 @@ namespace PowerPnt
             m_pnlBar.Dock = DockStyle.Top;
             m_pnlBar.AutoSize = true;
             m_lstSlides.Dock = DockStyle.Fill;
-            m_lstSlides.SelectedIndexChanged += (s, e) => { if (m_lstSlides.SelectedIndex >= 0) ActivePres.Slides[m_lstSlides.SelectedIndex + 1].Select(); };
+            m_lstSlides.SelectionMode = SelectionMode.MultiExtended;
+            m_lstSlides.SelectedIndexChanged += (s, e) =>
+            {
+                List<int> listIndex = new List<int>();
+                foreach (int nIndex in m_lstSlides.SelectedIndices)
+                {
+                    listIndex.Add(nIndex + 1);
+                }
+                ActivePres.Slides.Range(listIndex.ToArray()).Select();
+            };
             FlowLayoutPanel pnlShow = new FlowLayoutPanel();
             pnlShow.Dock = DockStyle.Bottom;
             pnlShow.AutoSize = true;
