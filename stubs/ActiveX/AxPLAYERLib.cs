@@ -1,6 +1,6 @@
 // Stand-in for AxPLAYERLib, the aximp wrapper of the maker's media player ActiveX control (ocxPlayer).
-// It plays nothing: it keeps the player's state (file, background music, position on the project's timeline, play
-// state) and raises OnPlayStateChange when the state changes. Mono's AxHost cannot create a window off Windows
+// It plays nothing: it keeps the player's state (position on the project's timeline, play state) and raises
+// OnPlayStateChange when the state changes. Mono's AxHost cannot create a window off Windows
 // (its CreateHandle throws NotSupportedException) and a made-up CLSID could not be created on Windows either, so
 // the wrapper is a plain Control that keeps the wrapper's initialisation surface: ISupportInitialize and OcxState.
 using System;
@@ -35,13 +35,6 @@ namespace AxPLAYERLib
         private const int STATE_PAUSED = 2;
 
         private Timer m_tmrPlay = new Timer();
-        private string m_strFile = "";
-        private string m_strBGMFile = "";
-        private int m_nBGMVolume = 100;
-        private int m_nBGMBitrate = 0;
-        private int m_nBGMRepeat = 0;
-        private int m_nAutoVideoWindow = 0;
-        private Size m_sizeVideo = Size.Empty;
         private int m_nDuration = 0;
         private int m_nPos = 0;
         private int m_nStartTick = 0;
@@ -77,7 +70,6 @@ namespace AxPLAYERLib
         public void SetFile(string fspFile)
         {
             Stop();
-            m_strFile = fspFile;
             m_nDuration = 0;
             m_nPos = 0;
             XmlDocument doc = new XmlDocument();
@@ -98,24 +90,18 @@ namespace AxPLAYERLib
         }
 
         /// <summary>
-        /// The background music played along the timeline, with its volume (percent), bitrate and repeat flag.
+        /// The background music, its volume, the video window and its size: the player shows and sounds nothing.
         /// </summary>
         public void SetBGMFile(string bgmFile, int volume, int bitrate, int repeat)
         {
-            m_strBGMFile = bgmFile;
-            m_nBGMVolume = volume;
-            m_nBGMBitrate = bitrate;
-            m_nBGMRepeat = repeat;
         }
 
         public void SetAutoVideoWindow(int b)
         {
-            m_nAutoVideoWindow = b;
         }
 
         public void ResizeTo(int width, int height)
         {
-            m_sizeVideo = new Size(width, height);
         }
 
         /// <summary>
