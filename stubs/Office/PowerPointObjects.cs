@@ -248,28 +248,10 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
 
         /// <summary>
-        /// PNG: one SlideN.PNG per slide in the folder FileName. Any other format: the slide titles, one a line, in
-        /// the file FileName, which becomes the presentation's FullName.
+        /// Writes the slide titles, one a line, in the file FileName, which becomes the presentation's FullName.
         /// </summary>
         public void SaveAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault, MsoTriState EmbedTrueTypeFonts = MsoTriState.msoTriStateMixed)
         {
-            if (FileFormat == PpSaveAsFileType.ppSaveAsPNG)
-            {
-                Directory.CreateDirectory(FileName);
-                Size size = new Size((int)(m_pageSetup.SlideWidth * 96 / 72), (int)(m_pageSetup.SlideHeight * 96 / 72));
-                foreach (CSlide slide in m_listSlides)
-                {
-                    using (Bitmap bmp = new Bitmap(size.Width, size.Height))
-                    {
-                        using (Graphics g = Graphics.FromImage(bmp))
-                        {
-                            slide.Draw(g, new Rectangle(Point.Empty, size), Color.White, Color.Black);
-                        }
-                        bmp.Save(Path.Combine(FileName, "Slide" + slide.SlideIndex + ".PNG"), System.Drawing.Imaging.ImageFormat.Png);
-                    }
-                }
-                return;
-            }
             List<string> listTitles = m_listSlides.ConvertAll(s => s.m_strTitle);
             File.WriteAllLines(FileName, listTitles.ToArray());
             m_strFullName = Path.GetFullPath(FileName);

@@ -5,7 +5,7 @@
 // slide list (where, as in PowerPoint's slide pane, several slides can be selected with Ctrl or Shift), the slide show
 // (whose keys pass the thread's keyboard hooks first), and OnBeginShutdown/OnDisconnection on close. Like Office, it
 // reports a failing add-in call on stderr and goes on.
-//   PowerPnt.exe [--version 14.0] [--addin SymeRex.dll] [--class PowerCamPPT.Connect] <presentation>
+//   PowerPnt.exe [--version 14.0] <presentation>
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -26,22 +26,18 @@ namespace PowerPnt
         private static int Main(string[] args)
         {
             string strVersion = "14.0";
-            string strAddIn = Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "SymeRex.dll");
-            string strClass = "PowerCamPPT.Connect";
             string strPres = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--version" && i + 1 < args.Length) strVersion = args[++i];
-                else if (args[i] == "--addin" && i + 1 < args.Length) strAddIn = Path.GetFullPath(args[++i]);
-                else if (args[i] == "--class" && i + 1 < args.Length) strClass = args[++i];
                 else strPres = args[i];
             }
             if (strPres == null || !File.Exists(strPres))
             {
-                Console.Error.WriteLine("usage: PowerPnt.exe [--version 14.0] [--addin SymeRex.dll] [--class PowerCamPPT.Connect] <presentation: a text file, one slide title a line>");
+                Console.Error.WriteLine("usage: PowerPnt.exe [--version 14.0] <presentation: a text file, one slide title a line>");
                 return 1;
             }
-            System.Windows.Forms.Application.Run(new frmHost(strVersion, strAddIn, strClass, strPres));
+            System.Windows.Forms.Application.Run(new frmHost(strVersion, strPres));
             return 0;
         }
     }
@@ -58,9 +54,10 @@ namespace PowerPnt
             public string Id { get; set; }
         }
 
+        private const string ADDIN_CLASS = "PowerCamPPT.Connect";
         private ApplicationClass m_app;
         private object m_addIn;
-        private string m_strVersion, m_strAddIn, m_strClass, m_strPres;
+        private string m_strVersion, m_strAddIn, m_strPres;
         private bool m_bShutdown = false;
         private XmlDocument m_docRibbon;
         private Dictionary<Button, XmlElement> m_dicRibbon = new Dictionary<Button, XmlElement>();
@@ -69,11 +66,10 @@ namespace PowerPnt
         private Label m_lblShow = new Label();
         private Timer m_tmrState = new Timer();
 
-        public frmHost(string strVersion, string strAddIn, string strClass, string strPres)
+        public frmHost(string strVersion, string strPres)
         {
             m_strVersion = strVersion;
-            m_strAddIn = strAddIn;
-            m_strClass = strClass;
+            m_strAddIn = Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "SymeRex.dll");
             m_strPres = strPres;
             Text = "PowerPoint " + strVersion + " - " + Path.GetFileName(strPres);
             Size = new Size(900, 600);
@@ -190,7 +186,7 @@ namespace PowerPnt
                 string strFile = Path.Combine(Path.GetDirectoryName(m_strAddIn), new AssemblyName(ev.Name).Name + ".dll");
                 return File.Exists(strFile) ? Assembly.LoadFrom(strFile) : null;
             };
-            Type type = Assembly.LoadFrom(m_strAddIn).GetType(m_strClass, true);
+            Type type = Assembly.LoadFrom(m_strAddIn).GetType(ADDIN_CLASS, true);
             m_addIn = Activator.CreateInstance(type);
             object[] aryProgId = type.GetCustomAttributes(typeof(ProgIdAttribute), false);
             CAddInInst addInInst = new CAddInInst();
