@@ -323,48 +323,6 @@ namespace PowerCam
         /// </summary>
         public static IntPtr hRecMonitor = IntPtr.Zero;
 
-        private const int ENUM_REGISTRY_SETTINGS = -2;
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct DEVMODE
-        {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-            public string dmDeviceName;
-            public short dmSpecVersion;
-            public short dmDriverVersion;
-            public short dmSize;
-            public short dmDriverExtra;
-            public int dmFields;
-            public int dmPositionX;
-            public int dmPositionY;
-            public int dmDisplayOrientation;
-            public int dmDisplayFixedOutput;
-            public short dmColor;
-            public short dmDuplex;
-            public short dmYResolution;
-            public short dmTTOption;
-            public short dmCollate;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-            public string dmFormName;
-            public short dmLogPixels;
-            public int dmBitsPerPel;
-            public int dmPelsWidth;
-            public int dmPelsHeight;
-            public int dmDisplayFlags;
-            public int dmDisplayFrequency;
-            public int dmICMMethod;
-            public int dmICMIntent;
-            public int dmMediaType;
-            public int dmDitherType;
-            public int dmReserved1;
-            public int dmReserved2;
-            public int dmPanningWidth;
-            public int dmPanningHeight;
-        }
-
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        private static extern bool EnumDisplaySettings(string lpszDeviceName, int iModeNum, ref DEVMODE lpDevMode);
-
         private static Screen GetScreen(IntPtr hMonitor)
         {
             return (hMonitor == IntPtr.Zero) ? Screen.PrimaryScreen : Screen.FromHandle(hMonitor);
@@ -400,7 +358,7 @@ namespace PowerCam
 
             DEVMODE dm = new DEVMODE();
             dm.dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
-            for (int nMode = 0; EnumDisplaySettings(strDevice, nMode, ref dm); nMode++)
+            for (int nMode = 0; WinApi.EnumDisplaySettings(strDevice, nMode, ref dm); nMode++)
             {
                 if (nMode == 0 || dm.dmPelsWidth * dm.dmPelsHeight > ScrnInfo.maxWidth * ScrnInfo.maxHeight)
                 {
@@ -408,7 +366,7 @@ namespace PowerCam
                     ScrnInfo.maxHeight = dm.dmPelsHeight;
                 }
             }
-            if (EnumDisplaySettings(strDevice, ENUM_REGISTRY_SETTINGS, ref dm))
+            if (WinApi.EnumDisplaySettings(strDevice, WinApi.ENUM_REGISTRY_SETTINGS, ref dm))
             {
                 ScrnInfo.rcmdWidth = dm.dmPelsWidth;
                 ScrnInfo.rcmdHeight = dm.dmPelsHeight;
