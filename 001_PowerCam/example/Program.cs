@@ -57,11 +57,11 @@ namespace PowerCamExample
                     Console.WriteLine("DialogResult: " + frmVol.ShowDialog());
                     break;
                 case "frmAbstract":
-                    if (args.Length < 2 || !OpenProject(Path.GetFullPath(args[1])))
+                    if (args.Length < 2 || !Project.OpenProject(Path.GetFullPath(args[1])))
                         return 1;
                     new frmAbstract().ShowDialog();
                     // Read back from the project file, unpacked afresh.
-                    if (!OpenProject(Global.SingleProjectFile))
+                    if (!Project.OpenProject(Global.SingleProjectFile))
                         return 1;
                     Console.WriteLine("Saved in " + Global.SingleProjectFile + ": title=\"" + Global.Fsp.Title + "\" author=\"" + Global.Fsp.Author
                         + "\" manager=\"" + Global.Fsp.Manager + "\" company=\"" + Global.Fsp.Company + "\" category=\"" + Global.Fsp.Category
@@ -73,7 +73,6 @@ namespace PowerCamExample
                     Console.WriteLine("IsUploadDumpFileFinish: " + FsApi.IsUploadDumpFileFinish());
                     break;
                 case "frmVolSetting":
-                case "frmVolMsg":
                     Console.WriteLine("CheckAndShowEx: " + frmVolSetting.CheckAndShowEx());
                     PrintSettings("configure", false, "volumeScale", "chkLowVolDetect");
                     break;
@@ -83,26 +82,6 @@ namespace PowerCamExample
                     return 2;
             }
             return 0;
-        }
-
-        /// <summary>
-        /// Opens the project as the library does: its file, a fresh temporary project folder, and
-        /// the folder filled from the file (a new file starts from the defaults and is saved).
-        /// </summary>
-        static bool OpenProject(string strEcmx)
-        {
-            Global.FsDeleteFolder(Global.ProjectFolder);
-            Global.SingleProjectFile = strEcmx;
-            Global.SingleProjectFolder = Path.GetDirectoryName(strEcmx);
-            Global.ProjectFolder = Path.GetTempPath() + "_fsproj_" + Path.GetRandomFileName();
-            bool bNew = !File.Exists(strEcmx);
-            bool bProjNeedToSave = false;
-            Global.PowerCamInit();
-            if (!Global.InitProjectFolder(bNew, ref bProjNeedToSave))
-                return false;
-            if (bNew || bProjNeedToSave)
-                Global.FspSaveInSingleProj();
-            return true;
         }
 
         static void PrintSettings(string strSection, bool bHex, params string[] keys)
