@@ -795,7 +795,7 @@ namespace PowerCam
 
         private void frmDumpUpload_Load(object sender, System.EventArgs e)
         {
-
+            Lang.FormCultureLanguage(this);
         }
 
         private void cmdSubmit_Click(object sender, EventArgs e)
