@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -157,13 +158,16 @@ namespace PowerCam.Tests
             Assert.Equal(new object[] { 150, true, 80 }, new object[] { ev.Vol, ev.ApplyAll, ev.InitVol });
         }
 
-        // P12: the email is asked for; with it, Submit hands the dump to the upload and closes once
-        // the upload finished.
+        // P12: the email is asked for; with it, Submit hands the dump and the email to the upload
+        // and closes once the upload finished.
         [Fact]
         public void DumpUploadSubmitted()
         {
+            string strDir = TestDir.Make();
+            string strLog = Path.Combine(strDir, "stubs.log");
             using MsgBoxCatcher boxes = new MsgBoxCatcher();
-            using (frmDumpUpload frm = new frmDumpUpload(Path.Combine(TestDir.Make(), "crash.dmp")))
+            using EnvVar log = new EnvVar("PCSTUB_LOG", strLog);
+            using (frmDumpUpload frm = new frmDumpUpload(Path.Combine(strDir, "crash.dmp")))
             {
                 frm.Show();
                 Click(Ctl<Button>(frm, "cmdSubmit"));
@@ -173,7 +177,10 @@ namespace PowerCam.Tests
                 Click(Ctl<Button>(frm, "cmdSubmit"));
                 Assert.True(frm.IsDisposed);
             }
-            Assert.Equal(1, FsApi.IsUploadDumpFileFinish());
+            // The stand-in's line: dump, serial, name, email, phone, version.
+            string strLine = File.ReadAllLines(strLog).Single();
+            Assert.StartsWith("UploadDumpFile \"" + Path.Combine(strDir, "crash.dmp") + "\" ", strLine);
+            Assert.Contains(" \"\" \"ann@example.com\" \"\" ", strLine);
         }
 
         // P13: a title is required; the attributes entered are saved into the project file.

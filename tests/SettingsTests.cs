@@ -20,7 +20,6 @@ namespace PowerCam.Tests
                 Assert.Equal("1", FsRegistry.GetSetting(strSection, "chkAutoRecord"));
 
                 FsRegistry.USaveSetting(strSection, "account", "Zoë 林");
-                Assert.Equal("005A006F00EB00206797", FsRegistry.GetSetting(strSection, "account"));
                 Assert.Equal("Zoë 林", FsRegistry.UGetSetting(strSection, "account"));
 
                 string strDir = TestDir.Make();

@@ -136,7 +136,7 @@ namespace PowerCam.Tests
                 string strEcmx = Path.Combine(TestDir.Make(), "lesson.ecmx");
                 string strFolder = MakeProject(strEcmx, 320, 240);
                 List<string> listBoxes = RunZaldaTo(new[] { "fs2mp3", strFolder, strEcmx }, ExitWhenDone());
-                Assert.Single(listBoxes);
+                Assert.Equal(new[] { Lang.GetResource("frmMp3", "frmMp3", "") + " ... " + Lang.GetResource("frmCommon", "msgFinish", "") }, listBoxes);
                 Assert.Equal(new[] { "1_Intro.mp3", "2_Details.mp3" },
                     Directory.GetFiles(strEcmx + ".mp3", "*.mp3").Select(Path.GetFileName).OrderBy(s => s));
                 Assert.All(Directory.GetFiles(strEcmx + ".mp3", "*.mp3"), f => Assert.True(new FileInfo(f).Length > 0));
