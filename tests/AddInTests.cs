@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -191,15 +192,33 @@ namespace PowerCam.Tests
     }
 
     /// <summary>
-    /// Runs a test body on a UI thread of its own and fails the test when it takes longer than the limit, so that a
-    /// window left open fails the test instead of hanging the run.
+    /// Runs the test bodies one after another on one UI thread, as the host has one (the library keeps forms made on
+    /// it, such as the recording frames), and fails a test when it takes longer than the limit, so that a window
+    /// left open fails the test instead of hanging the run.
     /// </summary>
     static class Ui
     {
+        static readonly BlockingCollection<Action> s_queue = NewUiThread();
+
+        static BlockingCollection<Action> NewUiThread()
+        {
+            BlockingCollection<Action> queue = new BlockingCollection<Action>();
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action body in queue.GetConsumingEnumerable())
+                    body();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return queue;
+        }
+
         public static void Run(Action body, int nTimeoutMs = 120000)
         {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            ManualResetEvent done = new ManualResetEvent(false);
+            s_queue.Add(() =>
             {
                 try
                 {
@@ -209,11 +228,9 @@ namespace PowerCam.Tests
                 {
                     error = e;
                 }
+                done.Set();
             });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(nTimeoutMs), "the test did not end within " + nTimeoutMs / 1000 + " s");
+            Assert.True(done.WaitOne(nTimeoutMs), "the test did not end within " + nTimeoutMs / 1000 + " s");
             if (error != null)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
