@@ -3,12 +3,16 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using Extensibility;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using PowerCamPPT;
+using SymeRex;
 using Xunit;
+using Application = System.Windows.Forms.Application;
+using Timer = System.Windows.Forms.Timer;
 
 namespace PowerCam.Tests
 {
@@ -166,6 +170,87 @@ namespace PowerCam.Tests
                 Assert.True(Global.Fsp.IndexList[1].Pos > Global.Fsp.IndexList[0].Pos && Global.Fsp.IndexList[2].Pos > Global.Fsp.IndexList[1].Pos);
                 Assert.NotEmpty(Global.Fsp.FileList);
                 Assert.True(File.Exists(Path.Combine(Global.ProjectFolder, Global.Fsp.FileList[0].strFsPath)));
+            });
+        }
+
+        // A3, A4, A5: a show started from the host is recorded only with chkAutoRecord=1; with chkShowRecStatus=1 the
+        // REC clock shows while it records. F12, through the keyboard hook, ends the show and closes the clock, and
+        // the recording is saved into the .ecmx.
+        [Fact]
+        public void AutoRecordWithClockStoppedByF12()
+        {
+            Ui.Run(() =>
+            {
+                string strPres = Path.Combine(TestDir.Make(), "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\nAgenda\nSummary\n");
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (new RegSnapshot("configure", "tokens\\PowerPoint", "tokens\\PowerCam", "lastOpenedProj"))
+                {
+                    FsRegistry.SaveSetting("configure", "chkLowVolDetect", "0");
+                    FsRegistry.SaveSetting("configure", "chkRecPathPromote", "0");
+                    FsRegistry.SaveSetting("configure", "chkShowRecStatus", "1");
+                    FsRegistry.SaveSetting("configure", "chkAutoRecord", "0");
+                    ApplicationClass app = new ApplicationClass();
+                    Presentation pres = app.Presentations.Open(strPres);
+                    Load(app);
+                    pres.SlideShowSettings.Run();
+                    Assert.False(Ui.PumpUntil(() => Global.IsRecording, 3000), "recorded without auto-record");
+                    pres.SlideShowWindow.View.Exit();
+                    Assert.True(Ui.PumpUntil(() => app.SlideShowWindows.Count == 0, 5000), "the show did not end");
+
+                    FsRegistry.SaveSetting("configure", "chkAutoRecord", "1");
+                    pres.SlideShowSettings.Run();
+                    Assert.True(Ui.PumpUntil(() => Global.IsRecording, 30000), "recording did not start");
+                    Assert.True(Application.OpenForms.OfType<frmRecStatus>().Single().Visible);
+                    Ui.PumpUntil(() => false, 1200);
+                    pres.SlideShowWindow.View.Next();
+                    Ui.PumpUntil(() => false, 1200);
+                    DeviceTests.keybd_event((byte)Keys.F12, 0x58, 0, UIntPtr.Zero);
+                    DeviceTests.keybd_event((byte)Keys.F12, 0x58, 2, UIntPtr.Zero);
+                    Assert.True(Ui.PumpUntil(() => !Global.IsRecording, 30000), "recording did not stop");
+                    Assert.Equal(0, app.SlideShowWindows.Count);
+                    Assert.Empty(Application.OpenForms.OfType<frmRecStatus>());
+                    Assert.Empty(boxes.Texts);
+                }
+
+                DeviceTests.OpenAsAddIn(Path.ChangeExtension(strPres, "ecmx"));
+                Assert.Equal(new[] { "Welcome", "Agenda" }, Global.Fsp.IndexList.ConvertAll(i => i.Title));
+                Assert.True(File.Exists(Path.Combine(Global.ProjectFolder, Global.Fsp.FileList[0].strFsPath)));
+            });
+        }
+
+        // A12: Configure opens the recording options on the presentation's project; the camera size saved there
+        // goes into the registry and the .ecmx beside the presentation.
+        [Fact]
+        public void ConfigureSavesIntoRegistryAndProject()
+        {
+            Ui.Run(() =>
+            {
+                string strPres = Path.Combine(TestDir.Make(), "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\n");
+                using (new RegSnapshot("configure"))
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (Timer tmr = new Timer { Interval = 200 })
+                {
+                    tmr.Tick += (s, e) =>
+                    {
+                        frmConfig frm = Application.OpenForms.OfType<frmConfig>().SingleOrDefault();
+                        if (frm == null || !DeviceTests.Ctl<Button>(frm, "cmdSave").Enabled)
+                            return;
+                        tmr.Stop();
+                        DeviceTests.Click(DeviceTests.Ctl<CheckBox>(frm, "chkVideo"));
+                        DeviceTests.PickSize(DeviceTests.Ctl<ComboBox>(frm, "cmbVideoSize"), "320x240");
+                        DeviceTests.Click(DeviceTests.Ctl<Button>(frm, "cmdSave"));
+                    };
+                    tmr.Start();
+                    ApplicationClass app = new ApplicationClass();
+                    app.Presentations.Open(strPres);
+                    Load(app).NotesButton(new CControl("mnuConfigure"));
+                    Assert.Empty(boxes.Texts);
+                    Assert.Equal("320x240", FsRegistry.GetSetting("configure", "videoSize"));
+                }
+                DeviceTests.OpenAsAddIn(Path.ChangeExtension(strPres, "ecmx"));
+                Assert.Equal("320x240", Global.Fsp.VideoSize);
             });
         }
     }

@@ -108,7 +108,7 @@ namespace PowerCam.Tests
         }
 
         [DllImport("libuser32.so")]
-        static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, UIntPtr dwExtraInfo);
+        internal static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, UIntPtr dwExtraInfo);
 
         // P21: a key released while hooked raises KeyUp with that key; after unhook nothing is raised.
         [Fact]
@@ -129,7 +129,7 @@ namespace PowerCam.Tests
         }
 
         // Opens the presentation's project into a fresh folder as the add-in's Configure does.
-        static void OpenAsAddIn(string strEcmx)
+        internal static void OpenAsAddIn(string strEcmx)
         {
             Global.SingleProjectFile = strEcmx;
             Global.ProjectFolder = TestDir.Make();
@@ -139,18 +139,18 @@ namespace PowerCam.Tests
         }
 
         // Picks a size from the drop-down and closes it, as a user would.
-        static void PickSize(ComboBox cmb, string strSize)
+        internal static void PickSize(ComboBox cmb, string strSize)
         {
             cmb.SelectedIndex = cmb.Items.IndexOf(strSize);
             typeof(ComboBox).GetMethod("OnDropDownClosed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmb, new object[] { EventArgs.Empty });
         }
 
-        static T Ctl<T>(Form frm, string strName) where T : Control
+        internal static T Ctl<T>(Form frm, string strName) where T : Control
         {
             return (T)frm.Controls.Find(strName, true)[0];
         }
 
-        static void Click(Control ctl)
+        internal static void Click(Control ctl)
         {
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ctl, new object[] { EventArgs.Empty });
         }
