@@ -219,6 +219,33 @@ namespace PowerCam.Tests
             });
         }
 
+        // A11: MP3 Audio runs zaldaTo.exe (its own process) on the unpacked project; the MP3s appear beside the .ecmx
+        // and the temporary folder is gone afterwards.
+        [Fact]
+        public void PublishMp3RunsZaldaTo()
+        {
+            Ui.Run(() =>
+            {
+                string strPres = Path.Combine(TestDir.Make(), "lesson.pptx");
+                File.WriteAllText(strPres, "Intro\nDetails\n");
+                string strEcmx = Path.ChangeExtension(strPres, "ecmx");
+                ZaldaToTests.MakeProject(strEcmx, 320, 240);
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (XBoxCloser closer = new XBoxCloser(Lang.GetResource("frmMp3", "frmMp3", "")))
+                {
+                    ApplicationClass app = new ApplicationClass();
+                    app.Presentations.Open(strPres);
+                    Load(app).NotesButton(new CControl("mnuAudio"));
+                    Assert.Empty(boxes.Texts);
+                    Assert.Equal(1, closer.Count);
+                }
+                Assert.Equal(new[] { "1_Intro.mp3", "2_Details.mp3" },
+                    Directory.GetFiles(strEcmx + ".mp3", "*.mp3").Select(Path.GetFileName).OrderBy(s => s));
+                Assert.StartsWith(Path.GetTempPath() + "_fsproj_", Global.ProjectFolder);
+                Assert.False(Directory.Exists(Global.ProjectFolder));
+            });
+        }
+
         // A12: Configure opens the recording options on the presentation's project; the camera size saved there
         // goes into the registry and the .ecmx beside the presentation.
         [Fact]

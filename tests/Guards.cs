@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -65,5 +66,67 @@ namespace PowerCam.Tests
         {
             m_tmr.Dispose();
         }
+    }
+
+    /// <summary>
+    /// Closes, as a user clicking its close box would, each message box that a program started by the code under
+    /// test shows over its window titled strOwner (an X window transient for that one), and counts them.
+    /// </summary>
+    sealed class XBoxCloser : IDisposable
+    {
+        public int Count { get { return m_setClosed.Count; } }
+        readonly HashSet<IntPtr> m_setClosed = new HashSet<IntPtr>();
+        readonly Timer m_tmr = new Timer { Interval = 200 };
+        readonly IntPtr m_display = XOpenDisplay(IntPtr.Zero);
+
+        public XBoxCloser(string strOwner)
+        {
+            m_tmr.Tick += (s, e) =>
+            {
+                IntPtr root, parent, children, owner, name;
+                int nChildren;
+                XQueryTree(m_display, XDefaultRootWindow(m_display), out root, out parent, out children, out nChildren);
+                for (int i = 0; i < nChildren; i++)
+                {
+                    IntPtr w = Marshal.ReadIntPtr(children, i * IntPtr.Size);
+                    if (m_setClosed.Contains(w) || XGetTransientForHint(m_display, w, out owner) == 0 || XFetchName(m_display, owner, out name) == 0)
+                        continue;
+                    string strName = Marshal.PtrToStringAnsi(name);
+                    XFree(name);
+                    if (strName != strOwner)
+                        continue;
+                    // A ClientMessage (33) WM_PROTOCOLS event, format 32, carrying WM_DELETE_WINDOW.
+                    IntPtr[] ev = new IntPtr[24];
+                    ev[0] = (IntPtr)33;
+                    ev[4] = w;
+                    ev[5] = XInternAtom(m_display, "WM_PROTOCOLS", false);
+                    ev[6] = (IntPtr)32;
+                    ev[7] = XInternAtom(m_display, "WM_DELETE_WINDOW", false);
+                    XSendEvent(m_display, w, false, IntPtr.Zero, ev);
+                    m_setClosed.Add(w);
+                }
+                if (children != IntPtr.Zero)
+                    XFree(children);
+                XFlush(m_display);
+            };
+            m_tmr.Start();
+        }
+
+        public void Dispose()
+        {
+            m_tmr.Dispose();
+            XCloseDisplay(m_display);
+        }
+
+        [DllImport("libX11")] static extern IntPtr XOpenDisplay(IntPtr display);
+        [DllImport("libX11")] static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11")] static extern int XQueryTree(IntPtr display, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int nChildren);
+        [DllImport("libX11")] static extern int XGetTransientForHint(IntPtr display, IntPtr w, out IntPtr owner);
+        [DllImport("libX11")] static extern int XFetchName(IntPtr display, IntPtr w, out IntPtr name);
+        [DllImport("libX11")] static extern IntPtr XInternAtom(IntPtr display, string strName, bool bOnlyIfExists);
+        [DllImport("libX11")] static extern int XSendEvent(IntPtr display, IntPtr w, bool bPropagate, IntPtr mask, IntPtr[] ev);
+        [DllImport("libX11")] static extern int XFree(IntPtr data);
+        [DllImport("libX11")] static extern int XFlush(IntPtr display);
     }
 }

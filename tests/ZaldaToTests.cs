@@ -26,7 +26,7 @@ namespace PowerCam.Tests
         /// library, then unpacked into a temporary folder as the add-in does before it starts zaldaTo.
         /// Returns that folder.
         /// </summary>
-        static string MakeProject(string strEcmx, int nWidth, int nHeight)
+        internal static string MakeProject(string strEcmx, int nWidth, int nHeight)
         {
             using (new RegSnapshot("lastOpenedProj", "tokens\\PowerCam"))
             {
