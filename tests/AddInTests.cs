@@ -1,13 +1,18 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using Extensibility;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using PowerCamPPT;
+using SymeRex;
 using Xunit;
+using Application = System.Windows.Forms.Application;
+using Timer = System.Windows.Forms.Timer;
 
 namespace PowerCam.Tests
 {
@@ -167,6 +172,114 @@ namespace PowerCam.Tests
                 Assert.True(File.Exists(Path.Combine(Global.ProjectFolder, Global.Fsp.FileList[0].strFsPath)));
             });
         }
+
+        // A3, A4, A5: a show started from the host is recorded only with chkAutoRecord=1; with chkShowRecStatus=1 the
+        // REC clock shows while it records. F12, through the keyboard hook, ends the show and closes the clock, and
+        // the recording is saved into the .ecmx.
+        [Fact]
+        public void AutoRecordWithClockStoppedByF12()
+        {
+            Ui.Run(() =>
+            {
+                string strPres = Path.Combine(TestDir.Make(), "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\nAgenda\nSummary\n");
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (new RegSnapshot("configure", "tokens\\PowerPoint", "tokens\\PowerCam", "lastOpenedProj"))
+                {
+                    FsRegistry.SaveSetting("configure", "chkLowVolDetect", "0");
+                    FsRegistry.SaveSetting("configure", "chkRecPathPromote", "0");
+                    FsRegistry.SaveSetting("configure", "chkShowRecStatus", "1");
+                    FsRegistry.SaveSetting("configure", "chkAutoRecord", "0");
+                    ApplicationClass app = new ApplicationClass();
+                    Presentation pres = app.Presentations.Open(strPres);
+                    Load(app);
+                    pres.SlideShowSettings.Run();
+                    Assert.False(Ui.PumpUntil(() => Global.IsRecording, 3000), "recorded without auto-record");
+                    pres.SlideShowWindow.View.Exit();
+                    Assert.True(Ui.PumpUntil(() => app.SlideShowWindows.Count == 0, 5000), "the show did not end");
+
+                    FsRegistry.SaveSetting("configure", "chkAutoRecord", "1");
+                    pres.SlideShowSettings.Run();
+                    Assert.True(Ui.PumpUntil(() => Global.IsRecording, 30000), "recording did not start");
+                    Assert.True(Application.OpenForms.OfType<frmRecStatus>().Single().Visible);
+                    Ui.PumpUntil(() => false, 1200);
+                    pres.SlideShowWindow.View.Next();
+                    Ui.PumpUntil(() => false, 1200);
+                    DeviceTests.keybd_event((byte)Keys.F12, 0x58, 0, UIntPtr.Zero);
+                    DeviceTests.keybd_event((byte)Keys.F12, 0x58, 2, UIntPtr.Zero);
+                    Assert.True(Ui.PumpUntil(() => !Global.IsRecording, 30000), "recording did not stop");
+                    Assert.Equal(0, app.SlideShowWindows.Count);
+                    Assert.Empty(Application.OpenForms.OfType<frmRecStatus>());
+                    Assert.Empty(boxes.Texts);
+                }
+
+                DeviceTests.OpenAsAddIn(Path.ChangeExtension(strPres, "ecmx"));
+                Assert.Equal(new[] { "Welcome", "Agenda" }, Global.Fsp.IndexList.ConvertAll(i => i.Title));
+                Assert.True(File.Exists(Path.Combine(Global.ProjectFolder, Global.Fsp.FileList[0].strFsPath)));
+            });
+        }
+
+        // A11: MP3 Audio runs zaldaTo.exe (its own process) on the unpacked project; the MP3s appear beside the .ecmx
+        // and the temporary folder is gone afterwards.
+        [Fact]
+        public void PublishMp3RunsZaldaTo()
+        {
+            Ui.Run(() =>
+            {
+                string strPres = Path.Combine(TestDir.Make(), "lesson.pptx");
+                File.WriteAllText(strPres, "Intro\nDetails\n");
+                string strEcmx = Path.ChangeExtension(strPres, "ecmx");
+                ZaldaToTests.MakeProject(strEcmx, 320, 240);
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (XBoxCloser closer = new XBoxCloser(Lang.GetResource("frmMp3", "frmMp3", "")))
+                {
+                    ApplicationClass app = new ApplicationClass();
+                    app.Presentations.Open(strPres);
+                    Load(app).NotesButton(new CControl("mnuAudio"));
+                    Assert.Empty(boxes.Texts);
+                    Assert.Equal(1, closer.Count);
+                }
+                Assert.Equal(new[] { "1_Intro.mp3", "2_Details.mp3" },
+                    Directory.GetFiles(strEcmx + ".mp3", "*.mp3").Select(Path.GetFileName).OrderBy(s => s));
+                Assert.StartsWith(Path.GetTempPath() + "_fsproj_", Global.ProjectFolder);
+                Assert.False(Directory.Exists(Global.ProjectFolder));
+            });
+        }
+
+        // A12: Configure opens the recording options on the presentation's project; the camera size saved there
+        // goes into the registry and the .ecmx beside the presentation.
+        [Fact]
+        public void ConfigureSavesIntoRegistryAndProject()
+        {
+            Ui.Run(() =>
+            {
+                string strPres = Path.Combine(TestDir.Make(), "talk.pptx");
+                File.WriteAllText(strPres, "Welcome\n");
+                using (new RegSnapshot("configure"))
+                using (MsgBoxCatcher boxes = new MsgBoxCatcher())
+                using (Timer tmr = new Timer { Interval = 200 })
+                {
+                    tmr.Tick += (s, e) =>
+                    {
+                        frmConfig frm = Application.OpenForms.OfType<frmConfig>().SingleOrDefault();
+                        if (frm == null || !DeviceTests.Ctl<Button>(frm, "cmdSave").Enabled)
+                            return;
+                        tmr.Stop();
+                        DeviceTests.Click(DeviceTests.Ctl<CheckBox>(frm, "chkVideo"));
+                        DeviceTests.PickSize(DeviceTests.Ctl<ComboBox>(frm, "cmbVideoSize"), "320x240");
+                        DeviceTests.Click(DeviceTests.Ctl<Button>(frm, "cmdSave"));
+                    };
+                    tmr.Start();
+                    ApplicationClass app = new ApplicationClass();
+                    app.Presentations.Open(strPres);
+                    Load(app).NotesButton(new CControl("mnuConfigure"));
+                    Assert.Empty(boxes.Texts);
+                    Assert.Equal("320x240", FsRegistry.GetSetting("configure", "videoSize"));
+                }
+                DeviceTests.OpenAsAddIn(Path.ChangeExtension(strPres, "ecmx"));
+                Assert.Equal("320x240", Global.Fsp.VideoSize);
+            });
+        }
     }
 
     /// <summary>
@@ -191,15 +304,33 @@ namespace PowerCam.Tests
     }
 
     /// <summary>
-    /// Runs a test body on a UI thread of its own and fails the test when it takes longer than the limit, so that a
-    /// window left open fails the test instead of hanging the run.
+    /// Runs the test bodies one after another on one UI thread, as the host has one (the library keeps forms made on
+    /// it, such as the recording frames), and fails a test when it takes longer than the limit, so that a window
+    /// left open fails the test instead of hanging the run.
     /// </summary>
     static class Ui
     {
+        static readonly BlockingCollection<Action> s_queue = NewUiThread();
+
+        static BlockingCollection<Action> NewUiThread()
+        {
+            BlockingCollection<Action> queue = new BlockingCollection<Action>();
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action body in queue.GetConsumingEnumerable())
+                    body();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return queue;
+        }
+
         public static void Run(Action body, int nTimeoutMs = 120000)
         {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            ManualResetEvent done = new ManualResetEvent(false);
+            s_queue.Add(() =>
             {
                 try
                 {
@@ -209,11 +340,9 @@ namespace PowerCam.Tests
                 {
                     error = e;
                 }
+                done.Set();
             });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(nTimeoutMs), "the test did not end within " + nTimeoutMs / 1000 + " s");
+            Assert.True(done.WaitOne(nTimeoutMs), "the test did not end within " + nTimeoutMs / 1000 + " s");
             if (error != null)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
