@@ -23,13 +23,13 @@ namespace PowerCam.Tests
             public string ProgId { get { return "PowerCamPPT_v10.Connect"; } }
         }
 
-        class CControl : IRibbonControl
+        internal class CControl : IRibbonControl
         {
             public CControl(string strId) { Id = strId; }
             public string Id { get; }
         }
 
-        static Connect Load(ApplicationClass app)
+        internal static Connect Load(ApplicationClass app)
         {
             Connect addIn = new Connect();
             Array custom = new object[0];

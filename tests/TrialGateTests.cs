@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Extensibility;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using PowerCamPPT;
@@ -16,17 +15,6 @@ namespace PowerCam.Tests
     /// </summary>
     public class TrialGateTests
     {
-        class CAddInInst : COMAddIn
-        {
-            public string ProgId { get { return "PowerCamPPT_v10.Connect"; } }
-        }
-
-        class CControl : IRibbonControl
-        {
-            public CControl(string strId) { Id = strId; }
-            public string Id { get; }
-        }
-
         class CRibbon : IRibbonUI
         {
             public void Invalidate() { }
@@ -41,14 +29,6 @@ namespace PowerCam.Tests
             Register.SetInstallDate(DateTime.Now.AddDays(-31).ToString("yyyy/M/d"));
             Assert.Equal(-1, Register.CheckExpireDate());
             return trial;
-        }
-
-        static Connect Load(ApplicationClass app)
-        {
-            Connect addIn = new Connect();
-            Array custom = new object[0];
-            addIn.OnConnection(app, ext_ConnectMode.ext_cm_Startup, new CAddInInst(), ref custom);
-            return addIn;
         }
 
         // A2: Record on an expired trial shows the trial dialog; Register there is refused, and closing the dialog
@@ -84,9 +64,9 @@ namespace PowerCam.Tests
                     tmr.Start();
                     ApplicationClass app = new ApplicationClass();
                     Presentation pres = app.Presentations.Open(strPres);
-                    Connect addIn = Load(app);
+                    Connect addIn = AddInTests.Load(app);
                     pres.Slides[1].Select();
-                    addIn.NotesButton(new CControl("rec"));
+                    addIn.NotesButton(new AddInTests.CControl("rec"));
                     Assert.False(Ui.PumpUntil(() => Global.IsRecording, 3000), "an expired trial recorded");
                     Assert.Empty(boxes.Texts);
                 }
@@ -107,14 +87,7 @@ namespace PowerCam.Tests
                 string strPres = Path.Combine(strDir, "talk.pptx");
                 File.WriteAllText(strPres, "Welcome\n");
                 string strEcmx = Path.ChangeExtension(strPres, "ecmx");
-                using (new RegSnapshot("lastOpenedProj", "tokens\\PowerCam"))
-                {
-                    Assert.True(Project.OpenProject(strEcmx));
-                    File.WriteAllText(Path.Combine(Global.ProjectFolder, "rec_1.mp4"), "recorded media");
-                    Global.Fsp.AddFile("rec_1.mp4", 640, 480, 3000, "", 0, 0, "", 10f, 20, "", "");
-                    Global.FspSaveInSingleProj();
-                    Global.FsDeleteFolder(Global.ProjectFolder);
-                }
+                string strFolder = ZaldaToTests.MakeProject(strEcmx, 320, 240);
 
                 string strExpired = Lang.GetResource("frmRegMp4", "msgExpired", "");
                 using (ExpiredTrial())
@@ -123,12 +96,12 @@ namespace PowerCam.Tests
                     {
                         ApplicationClass app = new ApplicationClass();
                         app.Presentations.Open(strPres);
-                        Load(app).NotesButton(new CControl("mnuMP4"));
+                        AddInTests.Load(app).NotesButton(new AddInTests.CControl("mnuMP4"));
                         Assert.Equal(new[] { strExpired }, boxes.Texts);
                     }
                     using (MsgBoxCatcher boxes = new MsgBoxCatcher())
                     {
-                        typeof(zaldaTo.frmExportMp4).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "fs2mp4", strDir, strEcmx } });
+                        typeof(zaldaTo.frmExportMp4).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "fs2mp4", strFolder, strEcmx } });
                         Assert.Equal(new[] { strExpired }, boxes.Texts);
                     }
                 }
@@ -153,10 +126,10 @@ namespace PowerCam.Tests
                 {
                     ApplicationClass app = new ApplicationClass();
                     app.Presentations.Open(strPres);
-                    Connect addIn = Load(app);
+                    Connect addIn = AddInTests.Load(app);
                     addIn.Ribbon_onLoad(new CRibbon());
-                    addIn.NotesButton(new CControl("mnuRegister"));
-                    Assert.True(addIn.GetRegisterVisible(new CControl("mnuRegister")));
+                    addIn.NotesButton(new AddInTests.CControl("mnuRegister"));
+                    Assert.True(addIn.GetRegisterVisible(new AddInTests.CControl("mnuRegister")));
                     Assert.Equal(-1, Register.CheckExpireDate());
                     Assert.Equal("", Register.ReadKey());
                     Assert.Equal("", Register.ReadRegINI("activekey"));
