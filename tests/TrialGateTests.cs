@@ -58,7 +58,7 @@ namespace PowerCam.Tests
                         // First Register (register.exe refuses, the dialog stays), then Cancel.
                         string strButton = bDialogSeen ? "cmdCancel" : "cmdRegister";
                         bDialogSeen = true;
-                        Button btn = frm.Controls.OfType<Button>().Single(b => b.Name == strButton);
+                        Button btn = DeviceTests.Ctl<Button>(frm, strButton);
                         frm.BeginInvoke(new Action(() => btn.PerformClick()));
                     };
                     tmr.Start();
