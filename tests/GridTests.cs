@@ -15,6 +15,8 @@ namespace PowerCam.Tests
                 lv.Columns.Add("c" + i);
             CGrid grid = new CGrid();
             grid.m_ListView = lv;
+            // Under Mono a list view keeps its selection only once its window exists.
+            lv.CreateControl();
             grid.m_nDuration = 30000;
             grid.Insert(0, "Intro", "0", "2024/3/1", "", "30000");
             grid.Insert(1, "Chart", "10000", "2024/3/1", "", "30000");
@@ -62,6 +64,11 @@ namespace PowerCam.Tests
                 grid.Undo();
             Assert.Equal(new[] { "Intro", "Chart" }, Titles(grid));
             Assert.Equal("30000", grid.GetEnd(1));
+
+            // Deleting the last chapter selects the one that is now last.
+            grid.Delete(1);
+            Assert.Equal(0, grid.SelectedRow);
+            Assert.Equal(0, grid.m_nCurrIndex);
             Assert.Empty(boxes.Texts);
         }
 
@@ -91,6 +98,11 @@ namespace PowerCam.Tests
             grid.Redo();
             Assert.Equal("Chart (cut)", grid.GetTitle(1));
             Assert.Equal(27000, grid.GetTotalDuration());
+
+            // A cut from inside one chapter to exactly the next one's end removes all of that one.
+            grid = MakeGrid();
+            grid.RemoveSeg(15000, 30000);
+            Assert.Equal(15000, grid.GetTotalDuration());
             Assert.Empty(boxes.Texts);
         }
     }

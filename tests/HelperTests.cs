@@ -61,12 +61,13 @@ namespace PowerCam.Tests
         public void CutSegmentFixesSubtitles()
         {
             List<SubTitleInfo> listSub = new List<SubTitleInfo>();
-            foreach (int[] be in new[] { new[] { 1000, 2000 }, new[] { 4000, 6000 }, new[] { 4500, 9000 },
-                                         new[] { 6000, 7000 }, new[] { 7000, 9000 }, new[] { 10000, 11000 } })
+            // An end of -1 is an open-ended subtitle.
+            foreach (int[] be in new[] { new[] { 1000, 2000 }, new[] { 4000, 6000 }, new[] { 4500, 9000 }, new[] { 6000, 7000 },
+                                         new[] { 6500, -1 }, new[] { 7000, 9000 }, new[] { 9000, -1 }, new[] { 10000, 11000 } })
                 listSub.Add(new SubTitleInfo { m_nBeginTime = be[0], m_nEndTime = be[1] });
 
             Helper.ModifySubTitleForRemoveSeg(listSub, 5000, 8000);
-            Assert.Equal(new[] { "1000-2000", "4000-5000", "4500-6000", "5000-6000", "7000-8000" },
+            Assert.Equal(new[] { "1000-2000", "4000-5000", "4500-6000", "5000-6000", "6000--1", "7000-8000" },
                 listSub.ConvertAll(s => s.m_nBeginTime + "-" + s.m_nEndTime));
         }
     }

@@ -67,6 +67,21 @@ namespace PowerCam.Tests
                         Click(Ctl<Label>(frm, "lGetFolder"));
                         Assert.Equal(4, Ctl<ComboBox>(frm, "cmbFolder").Items.Count);
 
+                        // Save checks the account again: a wrong password, or an account without folders,
+                        // saves nothing and keeps the dialog open.
+                        Ctl<TextBox>(frm, "txtPassword").Text = "wrong";
+                        Click(Ctl<Button>(frm, "cmdSave"));
+                        Ctl<TextBox>(frm, "txtAccount").Text = "guest";
+                        Ctl<TextBox>(frm, "txtPassword").Text = "guest";
+                        Click(Ctl<Button>(frm, "cmdSave"));
+                        Assert.Equal(new[] { "Wrong account or password.", Lang.GetResource(frm.Name, "msgFail", "") }, boxes.Texts);
+                        Assert.True(frm.Visible);
+                        Assert.Equal("", FsRegistry.GetSetting("upload", "serverIP"));
+                        boxes.Texts.Clear();
+                        Ctl<TextBox>(frm, "txtAccount").Text = "teacher";
+                        Ctl<TextBox>(frm, "txtPassword").Text = "class2024";
+                        Click(Ctl<Label>(frm, "lGetFolder"));
+
                         frm.GetType().GetMethod("cmbFolder_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
                         TextBox txtInput = Ctl<TextBox>(Application.OpenForms["frmSearchableDropDown"], "txtInput");
                         txtInput.Text = "sales";

@@ -27,6 +27,11 @@ namespace PowerCam.Tests
             index.InnerXml = Item("Intro", 0) + Item("Chart", 1250) + Item("Chart again", 1300) + Item("End", 5000);
             doc.SelectSingleNode("powercam/project/files").InnerXml =
                 "<item begin=\"0\" end=\"12300\" in=\"0\" fs=\"rec_1.mp4\" fsSize=\"1024x768\" video=\"\" cursor=\"\" />";
+            // An older project: no cursor setting (its script is already beside it) and no screen profile.
+            XmlNode configure = doc.SelectSingleNode("powercam/project/configure");
+            configure.RemoveChild(configure["showcursor"]);
+            configure["profile"].RemoveChild(configure["profile"]["screen"]);
+            File.WriteAllText(Path.Combine(strDir, "fsc.js"), "// cursor script");
             doc.Save(strFsp);
 
             Global.ProjectFolder = strDir;
@@ -95,6 +100,14 @@ namespace PowerCam.Tests
                 Assert.Equal("Lesson 1", Global.Fsp.Title);
                 Assert.Equal("Welcome", Global.Fsp.IndexList[0].Title);
                 Assert.Equal("recorded media", File.ReadAllText(Path.Combine(Global.ProjectFolder, "rec_1.mp4")));
+
+                // A project that fails to open leaves the open one in place, and saves still go to it.
+                string strBroken = Path.Combine(strDir, "Broken.ecmx");
+                File.WriteAllText(strBroken, "not a project");
+                Assert.False(Project.OpenProject(strBroken));
+                boxes.Texts.Clear();
+                Assert.Equal(strEcmx, Global.SingleProjectFile);
+                Assert.Equal(strDir, Global.SingleProjectFolder);
                 Global.FsDeleteFolder(Global.ProjectFolder);
                 Assert.Empty(boxes.Texts);
             }

@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PowerCam.Tests
@@ -35,6 +38,8 @@ namespace PowerCam.Tests
             // A missing program is reported in a message box.
             frmExecCmd.Start(Global.AppPath + "\\missing.exe", "");
             Assert.Equal("Execution failed because \"" + Global.AppPath + "\\missing.exe\" does not exist!", boxes.Texts.Single());
+            // CExec gives up at once on a program that cannot start.
+            Assert.True(Task.Run(() => Assert.False(CExec.Exec("\"" + Global.AppPath + "\\missing.exe\""))).Wait(10000));
         }
 
         // P16: probe, decode, keyframes and cut on a 4 s clip (keyframe each second, mono 44.1 kHz audio).
@@ -64,12 +69,16 @@ namespace PowerCam.Tests
             CVideoInfo wav = new CVideoInfo();
             Assert.True(wav.GetInfo(strDir + "\\audio.wav", false));
             Assert.Equal(new[] { 48000, 2 }, new[] { wav.AudioSampleRate, wav.AudioChannel });
+            CFFmpegAudioDecoder none = new CFFmpegAudioDecoder();
+            none.Start(strDir + "\\none.mp4", strDir + "\\none.wav");
+            Assert.Equal(-1, none.GetProgress());
+            none.Stop();
 
             // CKeyframeInfo is internal to the library (CSplitVideoHandler uses it), so it is reached by reflection.
             Type tKeyframe = typeof(CVideoInfo).Assembly.GetType("PowerCam.CKeyframeInfo");
             object keyframe = Activator.CreateInstance(tKeyframe);
             tKeyframe.GetMethod("GetKeyframe").Invoke(keyframe, new object[] { strClip });
-            Func<string, double, double> nearest = (m, t) => Convert.ToDouble(tKeyframe.GetMethod(m).Invoke(keyframe, new object[] { t }));
+            Func<string, double, double> nearest = (m, t) => Convert.ToDouble(tKeyframe.GetMethod(m).Invoke(keyframe, new object[] { t }), CultureInfo.InvariantCulture);
             Assert.Equal(new[] { 2.0, 1.0, -1.0 },
                 new[] { nearest("GetNearestKeyframeAfter", 1.5), nearest("GetNearestKeyframeBefore", 1.5), nearest("GetNearestKeyframeAfter", 3.5) });
 
@@ -86,6 +95,35 @@ namespace PowerCam.Tests
             Assert.InRange(cut.DurationInMs, 1900, 2200);
             Assert.Equal(1, cut.AudioChannel);
             Assert.Equal(new[] { "clip.mp4", "cut.mp4", "audio.wav" }.OrderBy(s => s), Directory.GetFiles(strDir).Select(Path.GetFileName).OrderBy(s => s));
+
+            // Under a culture with a decimal comma, times still go to and come from the tools with a point.
+            CultureInfo ciOld = Thread.CurrentThread.CurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                keyframe = Activator.CreateInstance(tKeyframe);
+                tKeyframe.GetMethod("GetKeyframe").Invoke(keyframe, new object[] { strClip });
+                Assert.Equal(new[] { 2.0, 1.0 }, new[] { nearest("GetNearestKeyframeAfter", 1.5), nearest("GetNearestKeyframeBefore", 1.5) });
+
+                CFFmpegAudioDecoder dec2 = new CFFmpegAudioDecoder();
+                DataReceivedEventArgs line = (DataReceivedEventArgs)typeof(DataReceivedEventArgs).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance,
+                    null, new[] { typeof(string) }, null).Invoke(new object[] { "size=  128kB time=00:00:02.50 bitrate= 411.2kbits/s" });
+                dec2.exeProcess_FFmpegDataReceived(null, line);
+                Assert.Equal(200, dec2.GetProgress());
+
+                split = new CSplitVideoHandler();
+                split.SplitVideo(strClip, strDir + "\\cut2.mp4", 1500, 3500, false);
+                for (int i = 0; i < 600 && !split.IsSplitFinished(); i++)
+                    Thread.Sleep(100);
+                cut = new CVideoInfo();
+                Assert.True(cut.GetInfo(strDir + "\\cut2.mp4", true));
+                Assert.InRange(cut.DurationInMs, 1900, 2200);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+                Thread.CurrentThread.CurrentCulture = ciOld;
+            }
         }
     }
 }

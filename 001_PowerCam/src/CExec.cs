@@ -13,7 +13,7 @@ namespace PowerCam
         private static bool m_bCancelExec = false;
         /// <summary>
         /// Blocks the caller until the process exits, polling every 100 ms. Returns false if
-        /// CancelExec was called meanwhile.
+        /// the process could not be started or CancelExec was called meanwhile.
         /// </summary>
         public static bool Exec(string cmd)
         {
@@ -28,7 +28,7 @@ namespace PowerCam
             // cb must hold the structure's size.
             sInfo.cb = Marshal.SizeOf(sInfo);
 
-            WinApi.CreateProcess(null,
+            if (!WinApi.CreateProcess(null,
                                   cmd,
                                   IntPtr.Zero, //NULL,
                                   IntPtr.Zero, //NULL,
@@ -38,7 +38,8 @@ namespace PowerCam
                                   null, //NULL,
                                   ref sInfo,
                                   out pInfo
-                                 );
+                                 ))
+                return false;
             // Seeded with STILL_ACTIVE so the loop runs at least once.
             uint exitCode = (uint)StillActive.STILL_ACTIVE;
 

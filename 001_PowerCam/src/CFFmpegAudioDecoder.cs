@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 
 namespace PowerCam
@@ -51,7 +52,10 @@ namespace PowerCam
                 // The process is not waited on here; callers poll GetProgress and then call Stop.
                 m_exeProcess.BeginErrorReadLine();
             }
-            catch { }
+            catch
+            {
+                m_nConvertPosInSec = -1;
+            }
         }
 
         public int GetProgress()
@@ -66,6 +70,9 @@ namespace PowerCam
         /// </summary>
         public void Stop()
         {
+            // Start returned before making a process when the media info could not be read.
+            if (m_exeProcess == null)
+                return;
             if (!m_bErrorReceivedFinished)
                 WaitForReceivedFinished(ref m_bErrorReceivedFinished);
 
@@ -89,11 +96,13 @@ namespace PowerCam
 
         public void exeProcess_FFmpegDataReceived(object sender, DataReceivedEventArgs e)
         {
-            if (String.IsNullOrEmpty(e.Data))
+            if (e.Data == null)
             {
                 m_bErrorReceivedFinished = true;
-                // End of stream counts as complete, so progress jumps to 100%.
-                m_nConvertPosInSec = m_nDurationInSec;
+                // End of stream counts as complete, so progress jumps to 100%, unless the
+                // conversion has failed.
+                if (m_nConvertPosInSec >= 0)
+                    m_nConvertPosInSec = m_nDurationInSec;
                 return;
             }
 
@@ -121,7 +130,7 @@ namespace PowerCam
                 return;
             int h, m;
             float s;
-            if (!Int32.TryParse(sTime[0], out h) || !Int32.TryParse(sTime[1], out m) || !Single.TryParse(sTime[2], out s))
+            if (!Int32.TryParse(sTime[0], out h) || !Int32.TryParse(sTime[1], out m) || !Single.TryParse(sTime[2], NumberStyles.Float, CultureInfo.InvariantCulture, out s))
                 return;
             // Example: "00:01:30.50" gives 0*3600 + 1*60 + 30.5 = 90.5 s.
             float fCvtTimeInSecond = h * 3600 + m * 60 + s;

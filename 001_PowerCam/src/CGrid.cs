@@ -735,13 +735,13 @@ namespace PowerCam
             }
 
             m_ListView.EndUpdate();
+            m_ListView.Items.RemoveAt(m_ListView.Items.Count - 1);
 
             // The selection is clamped to the last row when the removed row was the last one.
             if (nRow == m_ListView.Items.Count)
                 nRow = m_ListView.Items.Count - 1;
             SelectedRow = nRow;
             m_nCurrIndex = nRow;
-            m_ListView.Items.RemoveAt(m_ListView.Items.Count - 1);
 
             m_ListView.Focus();
 
@@ -1332,7 +1332,7 @@ namespace PowerCam
                 {
                     MarkSegment(SegmentStatus, SplitSeg, nBeginSeg, nEndSeg);
                 }
-                else if (nSegInBegin <= nEndSeg && nEndSeg < nSegInEnd)
+                else if (nSegInBegin <= nEndSeg && nEndSeg <= nSegInEnd)
                 {
                     MarkSegment(SegmentStatus, SplitSeg, nBeginSeg, nEndSeg);
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace PowerCam
 {
@@ -33,7 +34,7 @@ namespace PowerCam
                 if (nPos >= 0)
                 {
                     strKeyframeInText = line.Substring(nPos + "pkt_dts_time=".Length);
-                    if (Double.TryParse(strKeyframeInText, out dKeyframeInText))
+                    if (Double.TryParse(strKeyframeInText, NumberStyles.Float, CultureInfo.InvariantCulture, out dKeyframeInText))
                     {
                         m_listKeyframeInText.Add(strKeyframeInText);
                     }
@@ -42,8 +43,8 @@ namespace PowerCam
 
             // Sorted numerically because string order would put "10.0" before "9.5".
             m_listKeyframeInText.Sort((string x, string y) => {
-                double dOne = Convert.ToDouble(x);
-                double dOther = Convert.ToDouble(y);
+                double dOne = Convert.ToDouble(x, CultureInfo.InvariantCulture);
+                double dOther = Convert.ToDouble(y, CultureInfo.InvariantCulture);
                 return dOne.CompareTo(dOther);
             });
 
@@ -60,7 +61,7 @@ namespace PowerCam
         {
             for (int i = m_listKeyframeInText.Count - 1; i >= 0; i--)
             {
-                if (dTime >= Convert.ToDouble(m_listKeyframeInText[i]))
+                if (dTime >= Convert.ToDouble(m_listKeyframeInText[i], CultureInfo.InvariantCulture))
                     return m_listKeyframeInText[i];
             }
             return "0";
@@ -74,7 +75,7 @@ namespace PowerCam
         {
             for (int i = 0 ; i < m_listKeyframeInText.Count ; i++)
             {
-                if (dTime <= Convert.ToDouble(m_listKeyframeInText[i]))
+                if (dTime <= Convert.ToDouble(m_listKeyframeInText[i], CultureInfo.InvariantCulture))
                     return m_listKeyframeInText[i];
             }
             return "-1";

@@ -114,9 +114,8 @@ namespace PowerCam
 
         private void exeProcess_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
-            // A null line marks end of stream; empty lines are treated the same, so they are not
-            // appended.
-            if (String.IsNullOrEmpty(e.Data))
+            // A null line marks end of stream.
+            if (e.Data == null)
             {
                 g_bErrorReceivedFinished = true;
                 return;
@@ -133,7 +132,7 @@ namespace PowerCam
 
         private void exeProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            if (String.IsNullOrEmpty(e.Data))
+            if (e.Data == null)
             {
                 g_bOutputReceivedFinished = true;
                 return;

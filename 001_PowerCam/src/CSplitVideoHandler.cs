@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 
 namespace PowerCam
@@ -93,7 +94,7 @@ namespace PowerCam
             double nBeginTime = m_nVideoBeginPos / 1000.0;
             double nEndTime = m_nVideoEndPos / 1000.0;
             string strNearestKeyframeAfter = m_KeyframeInfo.GetNearestKeyframeAfter(nBeginTime);
-            double nNearestKeyframePosAfter = Convert.ToDouble(strNearestKeyframeAfter);
+            double nNearestKeyframePosAfter = Convert.ToDouble(strNearestKeyframeAfter, CultureInfo.InvariantCulture);
 
             // When the begin time falls exactly on a keyframe, copying needs no re-encode. This
             // test runs before the "-1" check. A missing keyframe gives -1, which never equals a
@@ -104,8 +105,8 @@ namespace PowerCam
                 string strCommand = "-ss %btime -to %etime -i \"%in\" -c copy \"%out\"";
 
                 strCommand = strCommand.Replace("%in", m_strSrcFile);
-                strCommand = strCommand.Replace("%btime", nBeginTime.ToString());
-                strCommand = strCommand.Replace("%etime", nEndTime.ToString());
+                strCommand = strCommand.Replace("%btime", nBeginTime.ToString(CultureInfo.InvariantCulture));
+                strCommand = strCommand.Replace("%etime", nEndTime.ToString(CultureInfo.InvariantCulture));
                 strCommand = strCommand.Replace("%out", m_strDstFile);
                 RunCmd(Global.AppPath + "\\ffmpeg.exe", strCommand, false, true);
             }
@@ -117,8 +118,8 @@ namespace PowerCam
                     string strCommand = "-ss %btime -to %etime -i \"%in\" -bf 0 \"%out\"";
 
                     strCommand = strCommand.Replace("%in", m_strSrcFile);
-                    strCommand = strCommand.Replace("%btime", nBeginTime.ToString());
-                    strCommand = strCommand.Replace("%etime", nEndTime.ToString());
+                    strCommand = strCommand.Replace("%btime", nBeginTime.ToString(CultureInfo.InvariantCulture));
+                    strCommand = strCommand.Replace("%etime", nEndTime.ToString(CultureInfo.InvariantCulture));
                     strCommand = strCommand.Replace("%out", m_strDstFile);
                     RunCmd(Global.AppPath + "\\ffmpeg.exe", strCommand, false, true);
 
@@ -132,9 +133,9 @@ namespace PowerCam
 
                         // Generate a temp i frame freezeframe covering the split range.
                         string strTempIFrameFile2 = Global.GenerateFileName(Global.ProjectFolder, "internal", Path.GetExtension(strTempDstFile));
-                        // Times are converted back to milliseconds for the native call. For
+                        // The native call takes the range in milliseconds as given. For
                         // example, 12.5 s to 12.7 s gives media time 12500 and duration 200.
-                        GenerateFreezeFrameVideo(m_strSrcFile, strTempIFrameFile2, (int)(nBeginTime * 1000), (int)((nEndTime - nBeginTime) * 1000));
+                        GenerateFreezeFrameVideo(m_strSrcFile, strTempIFrameFile2, m_nVideoBeginPos, m_nVideoEndPos - m_nVideoBeginPos);
 
                         // remove the dst file from result folder, it is rebuilt from the freezeframe and the audio.
                         File.Delete(m_strDstFile);
@@ -161,7 +162,7 @@ namespace PowerCam
                     string strTempMP4File = Global.GenerateFileName(Global.ProjectFolder, "internal", ".m4v");
 
                     strCommand = strCommand.Replace("%in", m_strSrcFile);
-                    strCommand = strCommand.Replace("%btime", nBeginTime.ToString());
+                    strCommand = strCommand.Replace("%btime", nBeginTime.ToString(CultureInfo.InvariantCulture));
                     strCommand = strCommand.Replace("%etime", strNearestKeyframeAfter);
                     strCommand = strCommand.Replace("%out", strTempMP4File);
                     RunCmd(Global.AppPath + "\\ffmpeg.exe", strCommand, false, false);
@@ -182,7 +183,7 @@ namespace PowerCam
 
                     strCommand3 = strCommand3.Replace("%in", m_strSrcFile);
                     strCommand3 = strCommand3.Replace("%btime", strNearestKeyframeAfter);
-                    strCommand3 = strCommand3.Replace("%etime", nEndTime.ToString());
+                    strCommand3 = strCommand3.Replace("%etime", nEndTime.ToString(CultureInfo.InvariantCulture));
                     strCommand3 = strCommand3.Replace("%out", strTempTS2File);
                     RunCmd(Global.AppPath + "\\ffmpeg.exe", strCommand3, false, true);
 
@@ -228,8 +229,8 @@ namespace PowerCam
                         string strTempAACFile = Global.GenerateFileName(Global.ProjectFolder, "internal", ".aac");
 
                         strCommand5 = strCommand5.Replace("%in", m_strSrcFile);
-                        strCommand5 = strCommand5.Replace("%btime", nBeginTime.ToString());
-                        strCommand5 = strCommand5.Replace("%etime", nEndTime.ToString());
+                        strCommand5 = strCommand5.Replace("%btime", nBeginTime.ToString(CultureInfo.InvariantCulture));
+                        strCommand5 = strCommand5.Replace("%etime", nEndTime.ToString(CultureInfo.InvariantCulture));
                         strCommand5 = strCommand5.Replace("%out", strTempAACFile);
                         RunCmd(Global.AppPath + "\\ffmpeg.exe", strCommand5, false, true);
 
@@ -378,9 +379,8 @@ namespace PowerCam
 
         void exeProcess_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
-            // A null line marks the end of the redirected stream. Empty lines are treated the same
-            // way.
-            if (String.IsNullOrEmpty(e.Data))
+            // A null line marks the end of the redirected stream.
+            if (e.Data == null)
             {
                 m_bErrorReceivedFinished = true;
                 return;
@@ -412,7 +412,7 @@ namespace PowerCam
         void exeProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             // A null line marks the end of standard output.
-            if (String.IsNullOrEmpty(e.Data))
+            if (e.Data == null)
             {
                 // No data to received, received finished
                 m_bOutputReceivedFinished = true;

@@ -190,7 +190,7 @@ namespace PowerCam
         void exeProcess_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
             // A null line is the end-of-stream record.
-            if (String.IsNullOrEmpty(e.Data))
+            if (e.Data == null)
             {
                 g_bErrorReceivedFinished = true;
                 return; // the closedown record
@@ -207,7 +207,7 @@ namespace PowerCam
         // the event arguments allow us to access it
         void exeProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            if (String.IsNullOrEmpty(e.Data))
+            if (e.Data == null)
             {
                 g_bOutputReceivedFinished = true;
                 return; // the closedown record

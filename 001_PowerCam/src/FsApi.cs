@@ -13,7 +13,7 @@ namespace PowerCam
     {
         // fsRecorder_v10.dll
         #region DLLImport_FsRecorder_Dll
-        [DllImport("fsRecorder_v10.dll")]
+        [DllImport("fsRecorder_v10.dll", CharSet = CharSet.Unicode)]
         public static extern int CheckAVDevice(IntPtr hwnd, int width, int height, [In, Out] char[]lpBuffer);
 
         [DllImport("fsRecorder_v10.dll")]

@@ -16,13 +16,12 @@ namespace PowerCam
             rk = rk.OpenSubKey("SOFTWARE\\SymeRex\\DalvoTro_MP4\\" + section, false); //only read
             if (rk == null)
             {
-                // Returning here, and below when the value is missing, leaves the opened key to be
-                // closed by finalization rather than Close.
                 return retStr;
             }
             Object o = rk.GetValue(key);
             if (o == null)
             {
+                rk.Close();
                 return retStr;
             }
             else
@@ -51,9 +50,8 @@ namespace PowerCam
         #region new unicode support method
         public static string UGetSetting(string section, string key, string defaultValue = "")
         {
-            // The default is not passed on, so a missing value comes back as an empty hex string
-            // and defaultValue is never returned.
-            string retHex = GetSetting(section, key);
+            // The default is stored hex-encoded, so it is passed on in that form.
+            string retHex = GetSetting(section, key, Global.StrToHex(defaultValue));
             return Global.HexToStr(retHex);
         }
 
@@ -135,6 +133,7 @@ namespace PowerCam
             Object o = group.GetValue(key);
             if (o == null)
             {
+                group.Close();
                 return retStr;
             }
             retStr = (string)o;

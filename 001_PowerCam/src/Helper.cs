@@ -290,8 +290,8 @@ namespace PowerCam
                 SubTitleInfo s = listSubTitle[i];
 
                 // Subtitles wholly inside the cut are removed; those spanning it shrink by the
-                // cut's length.
-                if (nRemoveSegBegin <= s.m_nBeginTime && s.m_nEndTime <= nRemoveSegEnd)
+                // cut's length. An open-ended one (end -1) is removed when it begins inside the cut.
+                if (nRemoveSegBegin <= s.m_nBeginTime && s.m_nEndTime <= nRemoveSegEnd && s.m_nBeginTime < nRemoveSegEnd)
                     listSubTitle.Remove(s);
                 else if (s.m_nBeginTime < nRemoveSegBegin && nRemoveSegEnd < s.m_nEndTime)
                     s.m_nEndTime += nOffset;
@@ -308,7 +308,8 @@ namespace PowerCam
                 else if (s.m_nBeginTime >= nRemoveSegEnd)
                 {
                     s.m_nBeginTime += nOffset;
-                    s.m_nEndTime += nOffset;
+                    if (s.m_nEndTime != -1)
+                        s.m_nEndTime += nOffset;
                 }
             }
         }

@@ -65,9 +65,11 @@ namespace PowerCam
 
             // 暫存目前開啟的 project 資料夾，之後如果會開啟失敗，還原舊的 project
             string strFallbackPrj = Global.ProjectFolder;
+            string strFallbackFile = Global.SingleProjectFile;
+            string strFallbackFolder = Global.SingleProjectFolder;
 
             // Global.SingleProjectFile and SingleProjectFolder are set before initialisation,
-            // which reads them; they are not restored if initialisation fails.
+            // which reads them; they are restored with the temp folder if initialisation fails.
             Global.SingleProjectFile = strNewProj;
             Global.SingleProjectFolder = Path.GetDirectoryName(strNewProj);
 
@@ -89,6 +91,8 @@ namespace PowerCam
                 // On failure the previous temp folder is restored and reloaded, if it still
                 // exists, so the prior project stays usable.
                 Global.ProjectFolder = strFallbackPrj;
+                Global.SingleProjectFile = strFallbackFile;
+                Global.SingleProjectFolder = strFallbackFolder;
                 if (Directory.Exists(Global.ProjectFolder))
                     Global.InitProjectFolder(false, ref bProjNeedToSave);
                 Cursor.Current = Cursors.Default;
@@ -147,7 +151,7 @@ namespace PowerCam
                         // afterwards, the upgrade stops.
                         if (nECTState == 1)
                         {
-                            frmExecCmd.Start(Global.AppPath + "\\fsECT.exe", strProjectFolder);
+                            frmExecCmd.Start(Global.AppPath + "\\fsECT.exe", "\"" + strProjectFolder + "\"");
                             if (FsApi.GetECTState(strProjectFolder + "\\media.fs") == 1)
                                 return false;
                         }

@@ -352,12 +352,11 @@ namespace PowerCam
                 }
 
                 // A project without showcursor gets the element added and fsc.js copied next to
-                // the project file. File.Copy throws if fsc.js already exists there, which sends
-                // the whole load to the outer catch.
+                // the project file, replacing one already there.
                 if (subNode["showcursor"] == null)
                 {
                     subNode.AppendChild(m_xml.CreateElement("showcursor"));
-                    File.Copy(Global.AppPath + @"\encfiles\fsc.js", Path.GetDirectoryName(fileName) + @"\fsc.js");
+                    File.Copy(Global.AppPath + @"\encfiles\fsc.js", Path.GetDirectoryName(fileName) + @"\fsc.js", true);
                 }
                 else
                 {
@@ -758,6 +757,12 @@ namespace PowerCam
 
                 strErrPos = "configure.profile.screen";
                 subNode = nodeRoot["project"]["configure"]["profile"]["screen"];
+                // Load accepts a project without the screen node, so it is added here.
+                if (subNode == null)
+                {
+                    subNode = nodeRoot["project"]["configure"]["profile"].AppendChild(m_xml.CreateElement("screen"));
+                    subNode.AppendChild(m_xml.CreateElement("size"));
+                }
                 subNode["size"].InnerText = MaxScreenSize;
 
                 subNode = nodeRoot.SelectSingleNode("project/scipinfo/server");

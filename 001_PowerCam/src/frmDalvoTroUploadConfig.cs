@@ -195,9 +195,10 @@ namespace PowerCam
                 {
                     byte[] array = webClient.UploadValues("https://" + this.txtServerIP.Text + "/service/dalvotro/getFolder", nameValueCollection);
                     String respJson = Encoding.UTF8.GetString(array);
-                    this.UpdateCombobox(respJson, bShowFolderChangeMsg);
-                    // The reply is stored only after UpdateCombobox returns without throwing, so
-                    // an unparsable body keeps the previous reply for saving.
+                    if (!this.UpdateCombobox(respJson, bShowFolderChangeMsg))
+                        return false;
+                    // The reply is stored only after UpdateCombobox accepts it, so a refused or
+                    // unparsable reply keeps the previous one for saving.
                     this.m_strRespJson = respJson;
                 }
                 catch (WebException ex)
@@ -284,7 +285,7 @@ namespace PowerCam
             return ret;
         }
 
-        private void UpdateCombobox(string strJson, bool bShowFolderChangeMsg)
+        private bool UpdateCombobox(string strJson, bool bShowFolderChangeMsg)
         {
             // {"ret":true,"folders":{"76b2c39":"HQ"}}
             // {"ret":false,"errInfo":"..."}
@@ -304,7 +305,7 @@ namespace PowerCam
                         err = token2.ToString();
                     }
                     MessageBox.Show(err);
-                    return;
+                    return false;
                 }
             }
 
@@ -312,12 +313,11 @@ namespace PowerCam
             if (!json.TryGetValue("folders", out token3))
             {
                 MessageBox.Show("no folders\n" + strJson);
-                return;
+                return false;
             }
 
             // Old keys in order; the new list counts as unchanged only if keys match position by
-            // position and none are new. An old list longer than the new one is not checked and
-            // still counts as unchanged.
+            // position, none are new and none are left over.
             List<string> keyList = new List<string>();
             foreach(frmDalvoTroUploadConfig.FolderItem folderItem in this.cmbFolder.Items)
             {
@@ -342,6 +342,8 @@ namespace PowerCam
                 else
                     bSameAsBefore = false;
             }
+            if (keyList.Count > 0)
+                bSameAsBefore = false;
 
             // An empty folders object disables the combo and Save and shows the failure message.
             if (this.cmbFolder.Items.Count > 0)
@@ -385,7 +387,9 @@ namespace PowerCam
 
                 string msgFail = Lang.GetResource(this.Name, "msgFail", "");
                 MessageBox.Show(msgFail);
+                return false;
             }
+            return true;
         }
 
         private void m_frmDropDown_FormClosed(object sender, FormClosedEventArgs e)

@@ -1108,7 +1108,7 @@ namespace PowerCam
 
             chkLowVolDetect.Enabled = bEnabled;
             cmbAudioDevice.Enabled = bEnabled;
-            chkRecSystemAudio.Enabled = bEnabled;
+            chkRecSystemAudio.Enabled = (bEnabled && Global.WinVersion >= 60 && FsApi.CanRecordSystemAudio() > 0 && !chkSilentMode.Checked);
             checkBox1.Enabled = bEnabled;
             checkBox2.Enabled = bEnabled;
 

@@ -37,6 +37,8 @@ namespace PowerCam
             WinApi.CombineRgn(this.m_hRgn, this.m_hRgn, this.m_hCutOutRgn, 4);
             //设置窗口区域
             WinApi.SetWindowRgn(this.Handle, this.m_hRgn, true);
+            // The system owns the window region from here on and deletes it itself.
+            this.m_hRgn = IntPtr.Zero;
             return true;
         }
 
@@ -60,6 +62,7 @@ namespace PowerCam
             {
                 this.components.Dispose();
             }
+            this.ClearRgn();
             base.Dispose(disposing);
         }
 

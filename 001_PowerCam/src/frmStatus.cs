@@ -83,8 +83,11 @@ namespace PowerCam
         public void EnableAnime(bool bEnable)
         {
             tmrAnime.Enabled = bEnable;
-            // The spinner restarts from its first character each time.
+            // The spinner restarts from its first character each time, and is taken off the text
+            // when it stops.
             m_nAnimeIndex = 0;
+            if (!bEnable)
+                lStatus.Text = m_strText;
         }
 
         private void tmrAnime_Tick(object sender, EventArgs e)

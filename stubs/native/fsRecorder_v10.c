@@ -103,12 +103,12 @@ static int open_devices(void)
     return (video_dev[0] && strcmp(video_dev, CAMERA) != 0) ? 1 : 3;
 }
 
-/* buf is an Ansi char[]: on 1/3 it gets the microphone's mixer lines, ';'-separated. */
-int CheckAVDevice(void *hwnd, int w, int h, char *buf)
+/* buf is a wide char[1024]: on 1/3 it gets the microphone's mixer lines, ';'-separated. */
+int CheckAVDevice(void *hwnd, int w, int h, wchar16 *buf)
 {
     int r = open_devices();
     if (r > 0 && buf)
-        memcpy(buf, "Microphone Boost", 17);
+        put16("Microphone Boost", buf, 1024);
     return r;
 }
 
