@@ -20,7 +20,11 @@ namespace zaldaTo
         {
             m_strMp4Folder = strMp4Folder;
             m_nProcessedTime = 0;
-            m_thExportMp4 = new Thread(new ThreadStart(DoExportMp4));
+            m_nCurProcessTime = 0;
+            m_fCopyProgress = 0;
+            // A failed copy (media.mp4 already there, or any I/O error) ends the worker and must
+            // not end the whole program.
+            m_thExportMp4 = new Thread(new ThreadStart(() => { try { DoExportMp4(); } catch { } }));
             m_thExportMp4.Start();
         }
 

@@ -27,6 +27,8 @@ namespace zaldaTo
 		{
 			m_strMp4Folder = strMp4Folder;
 			m_nProcessedTime = 0;
+			m_nCurProcessTime = 0;
+			m_nStep0ProcessedTime = 0;
 			m_nExportWidth = nExportWidth;
 			m_nExportHeight = nExportHeight;
 			m_nExportQPMax = nExportQPMax;
@@ -92,7 +94,8 @@ namespace zaldaTo
 
 		public void CancelExport()
 		{
-			if (m_nStep == 1)
+			// The encoder runs only in step 0.
+			if (m_nStep == 0)
 			{
 				FsApi.stopFs2H264();
 			}

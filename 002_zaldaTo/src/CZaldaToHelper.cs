@@ -444,18 +444,21 @@ namespace zaldaTo
 
                     //因為剛才fs轉6(E10DowngradeE9)成output.fs時有加密，
                     //但是bgm、photo、cursor、inteIndex、images等檔並沒有，但是ec9想要呼叫FsApi.GetExtendDataFromProject()要拿來自己用，所以先存到暫存資料夾裡，等真正要取用的時候再加密
-                    SetExtendDataInProject_v9(strDalvoTro9File,
+                    // A failed embed falls through to the cleanup below, as a cancel does.
+                    if (SetExtendDataInProject_v9(strDalvoTro9File,
                                             strTempFsPath + "\\project.fsp",
                                             strTempFsPath + "\\cursor.gif",
                                             strTempFsPath + "\\photo.gif",
                                             strTempFsPath + "\\inteIndex.txt",
                                             strTempFsPath + "\\BGM.fsa",
-                                            strTempFsPath + "\\images");
-                    // The temp folder is removed only after its files have been embedded into
-                    // strDalvoTro9File.
-                    Global.FsDeleteFolder(strTempFsPath);
+                                            strTempFsPath + "\\images") >= 0)
+                    {
+                        // The temp folder is removed only after its files have been embedded into
+                        // strDalvoTro9File.
+                        Global.FsDeleteFolder(strTempFsPath);
 
-                    return true;
+                        return true;
+                    }
                 }
             }
 

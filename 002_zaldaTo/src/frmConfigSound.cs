@@ -335,7 +335,7 @@ namespace zaldaTo
 			{
 				destFile = m_dicTable[dialog.FileName];
 			}
-			FsRegistry.USaveSetting("configure", "bgMusic", dialog.FileName);
+			FsRegistry.USaveSetting("configure", "bgMusic", System.IO.Path.GetDirectoryName(dialog.FileName));
 
 			txtFile.Text = dialog.FileName;
 			m_strBGMFile = destFile;

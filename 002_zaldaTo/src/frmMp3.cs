@@ -406,14 +406,20 @@ namespace zaldaTo
 				CFFmpegAudioDecoder cFFmpegAudioDecoder = new CFFmpegAudioDecoder();
 				cFFmpegAudioDecoder.Start(text, text2);
 				int num9 = 0;
-				// The loop ends when the decoder reports 100 or a negative value. Either way, the
-				// wav file is then deleted.
+				// The loop ends when the decoder reports 100. A negative value is a failed chapter,
+				// and a cancel stops the export; both end it with no mp3 for this chapter.
 				while (num9 < 100)
 				{
 					num9 = cFFmpegAudioDecoder.GetProgress();
 					if (num9 < 0)
 					{
-						break;
+						return false;
+					}
+					if (this.m_bCancel)
+					{
+						this.txtConvert.ForeColor = Color.FromArgb(96, 96, 96);
+						this.txtConvert.Text = resource + " ... " + this.m_strCancel;
+						return false;
 					}
 					// Encoding fills the remaining 60% of the span. With span 300, num 200 and
 					// decoder progress 50, this gives 100 * (200 + 120 + 90) / 1000 = 41%.
