@@ -219,6 +219,7 @@ int SetWindowRgn(void *hWnd, void *rgn, int redraw)
 /* The desktop and its device context, for GetDeviceCaps (gdi32). */
 int GetDesktopWindow(void) { return 0x10010; }
 int GetWindowDC(int hWnd) { return 0x20020; }
+int ReleaseDC(int hWnd, int hdc) { return hdc == 0x20020; }
 
 /* Mode 0 and the stored mode (ENUM_REGISTRY_SETTINGS, -2) are the screen's size;
  * there are no other modes. DEVMODEW: dmBitsPerPel at 168, dmPelsWidth at 172,

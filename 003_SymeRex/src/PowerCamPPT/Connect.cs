@@ -2675,7 +2675,8 @@ namespace PowerCamPPT
         /// Runs in this order: set the project path; check the drive for a new project; check media
         /// size; refuse while the editor is active; validate the recording parameters; start the
         /// encoder at the show window's position; unpack the project folder; and confirm. Any false
-        /// result stops recording before IsRecording is set.
+        /// result stops recording before IsRecording is set, and a refusal after the project path is
+        /// set removes the temp folder made for it.
         /// </summary>
         private bool BeforeRecord()
         {
@@ -2685,21 +2686,25 @@ namespace PowerCamPPT
             bool create = !File.Exists(PowerCam.Global.SingleProjectFile);
             if(create == true && PowerCam.Global.CheckDriveType_DalvadexSpecialForMacVer(PowerCam.Global.SingleProjectFile) == false)
             {
+                PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                 return false;
             }
             if (!PowerCam.Global.CheckMediaSize(PowerCam.Global.SingleProjectFile, 0))
             {
+                PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                 return false;
             }
 
             // 檢查是否正使用 DalvoTro Editor 編輯課程；是則詢問是否繼續(因為會記錄Editor複本)
             if (IsEditorTouching())
             {
+                PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                 return false;
             }
             PowerCam.Global.RP_Check_Result res = PowerCam.Global.CheckRecordParameter();
             if (res == PowerCam.Global.RP_Check_Result.ABORT)
             {
+                PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                 return false;
             }
             // This result still goes on with recording, after the project's recording parameters
@@ -2711,6 +2716,7 @@ namespace PowerCamPPT
 
             if (!PowerCam.Global.InitEncoder(PresWn.Left, PresWn.Top, new IntPtr(PresWn.HWND)))//week5，影片太少警告畫面有问题，改成HWND
             {
+                PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                 return false;
             }
             bool confirm = false;
@@ -2724,6 +2730,7 @@ namespace PowerCamPPT
                 {
                     PowerCam.Global.frmMaskObj[1].Hide();
                 }
+                PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                 return false;
             }
             // Records whether the project already held media before this session. The path prompt
@@ -2734,6 +2741,7 @@ namespace PowerCamPPT
                 DialogResult dlg = MessageBox.Show("Continue Recording?", PowerCam.Global.MsgTitle, MessageBoxButtons.OKCancel);
                 if (dlg == DialogResult.Cancel)
                 {
+                    PowerCam.Global.FsDeleteFolder(PowerCam.Global.ProjectFolder);
                     return false;
                 }
             }

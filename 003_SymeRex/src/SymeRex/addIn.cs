@@ -145,10 +145,15 @@ namespace SymeRex {
 
       Office.CommandBarButton button = (Office.CommandBarButton)PptApp.CommandBars["Standard"].Controls.Add(Office.MsoControlType.msoControlButton, Type.Missing, "DalvoTro Record", Type.Missing, Type.Missing);
 
-      System.Drawing.Bitmap tmpImage = new Bitmap(Properties.Resources.Rec1.Width, Properties.Resources.Rec1.Height);
-      using (Graphics g = Graphics.FromImage(tmpImage)) {
-        g.Clear(Color.FromArgb(0x00000000));
-        g.DrawImage(Properties.Resources.Rec1, 0, 0);
+      // Each read of the resource makes a new bitmap, so it is read once and disposed. tmpImage
+      // stays, as the clipboard holds it.
+      System.Drawing.Bitmap tmpImage;
+      using (Bitmap bmpRec1 = Properties.Resources.Rec1) {
+        tmpImage = new Bitmap(bmpRec1.Width, bmpRec1.Height);
+        using (Graphics g = Graphics.FromImage(tmpImage)) {
+          g.Clear(Color.FromArgb(0x00000000));
+          g.DrawImage(bmpRec1, 0, 0);
+        }
       }
 
       // PasteFace reads the icon from the clipboard, so whatever the clipboard held is replaced.

@@ -15,6 +15,8 @@ namespace SymeRex
     private static extern int GetWindowDC(int hWnd);
     [DllImport("User32.dll")]
     public static extern int GetDesktopWindow();
+    [DllImport("User32.dll")]
+    private static extern int ReleaseDC(int hWnd, int hDC);
 
     [DllImport("user32.dll")]
     public static extern void mouse_event(long dwFlags, long dx, long dy, long cButtons, long dwExtraInfo);
@@ -36,6 +38,7 @@ namespace SymeRex
       int hdc = GetWindowDC(GetDesktopWindow());
       x = GetDeviceCaps(hdc, 8);
       y = GetDeviceCaps(hdc, 10);
+      ReleaseDC(GetDesktopWindow(), hdc);
 
       WindowState = FormWindowState.Normal;
       
