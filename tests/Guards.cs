@@ -60,10 +60,12 @@ namespace PowerCam.Tests
     /// <summary>
     /// Closes every message box the code under test shows on this thread, as a user clicking it
     /// away would, and keeps its text: an unexpected one then fails the test instead of hanging it.
+    /// While bAnswerYes is set, each box is answered Yes instead.
     /// </summary>
     sealed class MsgBoxCatcher : IDisposable
     {
         public readonly List<string> Texts = new List<string>();
+        public bool bAnswerYes;
         readonly Timer m_tmr = new Timer { Interval = 100 };
 
         public MsgBoxCatcher()
@@ -73,7 +75,10 @@ namespace PowerCam.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
                     Texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.Close();
+                    if (bAnswerYes)
+                        box.DialogResult = DialogResult.Yes;
+                    else
+                        box.Close();
                 }
             };
             m_tmr.Start();

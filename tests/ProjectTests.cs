@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
@@ -110,6 +111,28 @@ namespace PowerCam.Tests
                 Assert.Equal(strDir, Global.SingleProjectFolder);
                 Global.FsDeleteFolder(Global.ProjectFolder);
                 Assert.Empty(boxes.Texts);
+
+                // An old project folder whose media is marked encrypted is reset by fsECT, which gets the
+                // folder, spaces and all, as one argument, then converted.
+                string strOld = Path.Combine(strDir, "Old lesson");
+                Directory.CreateDirectory(strOld);
+                File.WriteAllText(Path.Combine(strOld, "media.fs"), "FSMEDIA 0605 1\n");
+                File.Copy(Path.Combine(Global.AppPath, "default.fsp"), Path.Combine(strOld, "project.fsp"));
+                string strLog = Path.Combine(strDir, "stubs.log");
+                string strUpgraded = "";
+                Environment.SetEnvironmentVariable("PCSTUB_LOG", strLog);
+                boxes.bAnswerYes = true;
+                try
+                {
+                    Assert.True(Project.UpgradeProject(Path.Combine(strOld, "project.fsp"), ref strUpgraded));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PCSTUB_LOG", null);
+                }
+                Assert.Equal(new[] { Lang.GetResource("frmCommon", "msgNeedToUpgrade", "") }, boxes.Texts);
+                Assert.Equal("fsECT.exe \"" + strOld + "\"", File.ReadAllLines(strLog)[0]);
+                Assert.Equal(strOld + ".ecmx", strUpgraded);
             }
         }
     }
