@@ -143,8 +143,8 @@ namespace PowerCam
         }
 
         /// <summary>
-        /// Returns true only when the request got a response body; UpdateCombobox may still have
-        /// shown an error, so true does not mean the list is filled.
+        /// Returns true only when the server accepted the account and UpdateCombobox filled the list
+        /// from its reply.
         /// </summary>
         private bool RefreshFolders(bool bShowFolderChangeMsg)
         {
