@@ -766,25 +766,25 @@ namespace PowerCam
                 bIndent = true;
                 strTitle = strTitle.Substring(3);
             }
-            ListViewItem m_ListItem = null;
+            ListViewItem listItem = null;
 
-            m_ListItem = new ListViewItem(strTitle);
+            listItem = new ListViewItem(strTitle);
             EditorTag tagEdit = new EditorTag();
             tagEdit.bIndent = bIndent;
-            m_ListItem.Tag = tagEdit;
+            listItem.Tag = tagEdit;
 
             // Subitem order must follow the LV_ column constants; the length column starts empty.
-            m_ListItem.SubItems.Add("");
-            m_ListItem.SubItems.Add(strPos);
-            m_ListItem.SubItems.Add(strEnd);
-            m_ListItem.SubItems.Add(strUrl);
-            m_ListItem.SubItems.Add(strDate);
+            listItem.SubItems.Add("");
+            listItem.SubItems.Add(strPos);
+            listItem.SubItems.Add(strEnd);
+            listItem.SubItems.Add(strUrl);
+            listItem.SubItems.Add(strDate);
 
-            m_ListView.Items.Add(m_ListItem);
+            m_ListView.Items.Add(listItem);
 
             if (strEnd != "")
             {
-                m_ListItem.SubItems[LV_LEN].Text = FsTime.GetString(GetRemoveSegLen(nRow - 1), "sec");
+                listItem.SubItems[LV_LEN].Text = FsTime.GetString(GetRemoveSegLen(nRow - 1), "sec");
             }
 
             return m_ListView.Items.Count;
@@ -1226,8 +1226,8 @@ namespace PowerCam
         // 傳入 nPos 原始檔案的位置，傳回目錄淨長度中的位置
         public int GetIndexBySrcPos(int nPos)
         {
-            bool b = false;
-            return GetIndexBySrcPos(nPos, ref b);
+            bool bOverlap = false;
+            return GetIndexBySrcPos(nPos, ref bOverlap);
         }
 
         //在起始位置上時, bOverlap = true
@@ -1568,7 +1568,7 @@ namespace PowerCam
                         // The edited-timeline end equals the start plus the kept source length.
                         // For example, if the previous segment ends at 40 and the source range is
                         // 100..130, this segment gets pos 40 and posEnd 70.
-                        seg.posEnd = (uint)seg.pos + seg.srcPosEnd - seg.srcPos;
+                        seg.posEnd = seg.pos + seg.srcPosEnd - seg.srcPos;
 
                         // Kept pieces that touch in the source, where the previous srcPosEnd
                         // equals this srcPos, are merged into one segment. The merged segment

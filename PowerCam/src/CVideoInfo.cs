@@ -37,7 +37,7 @@ namespace PowerCam
         string g_strCmdErrorLastLine;
         bool g_bOutputReceivedFinished;
         bool g_bErrorReceivedFinished;
-        float fSplitVideoCurTime;
+        float fNormalizeCurTime;
 
         public CVideoInfo()
         {
@@ -410,10 +410,10 @@ namespace PowerCam
 
             for (int i = 1; i < strArrInfo.Length; ++i)
             {
-                string[] strStr = strArrInfo[i].Split(' ');
-                if ((strStr.Length >= 2) && (strStr[1].ToLower() == "fps"))
+                string[] strArrWord = strArrInfo[i].Split(' ');
+                if ((strArrWord.Length >= 2) && (strArrWord[1].ToLower() == "fps"))
                 {
-                    if (float.TryParse(strStr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out FPS))
+                    if (float.TryParse(strArrWord[0], NumberStyles.Float, CultureInfo.InvariantCulture, out FPS))
                         break;
                 }
             }
@@ -507,12 +507,12 @@ namespace PowerCam
                 string strTime = strCmdErrorLastLine.Substring(nStart, nEnd - nStart); // 00:12:34.53
                 float fCurTime = TimeStringToFloat(strTime);
                 if (fCurTime >= 0)
-                    fSplitVideoCurTime = fCurTime;
+                    fNormalizeCurTime = fCurTime;
             }
             catch { }
 
             if (DurationInSec != 0)
-                return (fSplitVideoCurTime / ((float)DurationInSec));
+                return (fNormalizeCurTime / DurationInSec);
             else
                 return 0;
         }

@@ -41,8 +41,7 @@ namespace PowerCam
             {
                 return;
             }
-            Object o = value;
-            rk.SetValue(key, o);
+            rk.SetValue(key, value);
             rk.Close();
         }
         #endregion
@@ -160,8 +159,7 @@ namespace PowerCam
                     return;
                 }
             }
-            Object o = value;
-            rk.SetValue(key, o);
+            rk.SetValue(key, value);
             rk.Close();
         }
 

@@ -71,7 +71,7 @@ namespace PowerCam
             {
                 // Accepts "h:mm:ss.fff" or "mm:ss.fff". Example: "1:02:03.456" gives 3600000 +
                 // 120000 + 3456 = 3723456.
-                ms = int.Parse(strToken[0]) * 3600000 + int.Parse(strToken[1]) * 60000 + Convert.ToInt32(float.Parse(strToken[2]) * 1000); ;
+                ms = int.Parse(strToken[0]) * 3600000 + int.Parse(strToken[1]) * 60000 + Convert.ToInt32(float.Parse(strToken[2]) * 1000);
             }
             else
             {
@@ -86,15 +86,15 @@ namespace PowerCam
         {
             // Despite its name, the input here is in tenths of a second. Example: 37234 gives 1
             // hour, 62 % 60 = 2 minutes and 34 tenths, so the result is "1:02:03.4".
-            int millisecond = ms % 600;
-            double dtmp = millisecond / (double)10;
-            string strMillisecond = dtmp.ToString("00.0");
+            int nTenths = ms % 600;
+            double fSecond = nTenths / (double)10;
+            string strSecond = fSecond.ToString("00.0");
             int minutes = (ms / 600) % 60;
             string strMinutes = minutes.ToString("00");
             int hours = ms / 36000;
             string strHours = hours.ToString();
 
-            return strHours + ":" + strMinutes + ":" + strMillisecond;
+            return strHours + ":" + strMinutes + ":" + strSecond;
         }
 
         public static string FormatTime(int nSec)
@@ -167,16 +167,15 @@ namespace PowerCam
         /// </summary>
         public static int GetMillisec_SRT(string timeString)
         {
-            string table = timeString;
             // SRT uses a comma before the milliseconds, so it is turned back into a dot before
             // float.Parse. Example: "00:01:56,781" gives 116781.
-            table = table.Replace(',', '.');
-            string[] strToken = table.Split(':');
+            string strTime = timeString.Replace(',', '.');
+            string[] strToken = strTime.Split(':');
 
             int ms;
             if (strToken.Length == 3)
             {
-                ms = int.Parse(strToken[0]) * 3600000 + int.Parse(strToken[1]) * 60000 + Convert.ToInt32(float.Parse(strToken[2]) * 1000); ;
+                ms = int.Parse(strToken[0]) * 3600000 + int.Parse(strToken[1]) * 60000 + Convert.ToInt32(float.Parse(strToken[2]) * 1000);
             }
             else
             {
@@ -464,8 +463,8 @@ namespace PowerCam
 
                     Global.RestoreVolumeScale();
 
-                    int lVol = FsApi.GetVolumeScale();
-                    if (lVol < 0)
+                    int nVol = FsApi.GetVolumeScale();
+                    if (nVol < 0)
                     {
                         this.lVolume.Text = Lang.GetResource("frmConfig", "msgGetVolumeError", "");
                         this.lVolume.ForeColor = System.Drawing.Color.Red;
@@ -479,8 +478,8 @@ namespace PowerCam
 
                     // TrackBar's default Maximum is 10, and setting Value above Maximum throws
                     // ArgumentOutOfRangeException.
-                    lVol = Math.Min(lVol, 10);
-                    this.trackBarVolume.Value = lVol;
+                    nVol = Math.Min(nVol, 10);
+                    this.trackBarVolume.Value = nVol;
 
                     this.tmrGetVol.Enabled = true;
 
@@ -736,14 +735,12 @@ namespace PowerCam
 
         private void exeProcess_Exited(object sender, System.EventArgs e)
         {
-            System.Windows.Forms.MethodInvoker action = null;
             _exeProcess = null;
 
             // Process.Exited can run on another thread, so Close is marshalled to the UI thread.
             if (this.InvokeRequired == true)
             {
-                if (action == null) action = () => { this.Close(); };
-                this.Invoke((Delegate)action);
+                this.Invoke(new System.Windows.Forms.MethodInvoker(() => { this.Close(); }));
                 return;
             }
 
@@ -761,7 +758,7 @@ namespace PowerCam
         private bool EnumWindowsProc(IntPtr hWnd, Int32 lParam)
         {
             uint processId;
-            uint dwThross = WinApi.GetWindowThreadProcessId(hWnd, out processId);
+            uint dwThreadId = WinApi.GetWindowThreadProcessId(hWnd, out processId);
 
             if (processId == (uint)lParam)
             {

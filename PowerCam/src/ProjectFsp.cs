@@ -332,7 +332,7 @@ namespace PowerCam
                 // Projects of version 9.0 older than build 180522 store the sound volume at one
                 // tenth of the current scale. Example: 3 becomes 30. The version is bumped so this
                 // conversion happens only once, and the file is re-saved.
-                if ((verStr.Length == 3) && (verStr[0] == "9") && (verStr[1] == "0") && (Convert.ToInt32(verStr[2]) < Convert.ToInt32("180522")))
+                if ((verStr.Length == 3) && (verStr[0] == "9") && (verStr[1] == "0") && (Convert.ToInt32(verStr[2]) < 180522))
                 {
                     SoundVolume = (Convert.ToInt32(SoundVolume) * 10).ToString();
                     Version = "9.0.180522";
@@ -812,7 +812,7 @@ namespace PowerCam
                     ele["pos"].InnerText = IndexList[i].Pos.ToString();
                     if (IndexList[i].Url != "")
                     {
-                        ele.AppendChild((m_xml.CreateElement("url")));
+                        ele.AppendChild(m_xml.CreateElement("url"));
                         ele["url"].InnerText = IndexList[i].Url.Trim();
                     }
                     if (IndexList[i].Size != "")
@@ -1532,12 +1532,12 @@ namespace PowerCam
                 return false;
             }
 
-            int nSupportCount = 0;
+            int nOtherSizeCount = 0;
             foreach (ProjectFileInfo info in FileList)
             {
                 if (nFsWidth != info.nFsWidth || nFsHeight != info.nFsHeight)
                 {
-                    nSupportCount++;
+                    nOtherSizeCount++;
                 }
 
                 if (bCheckVideo && !string.IsNullOrEmpty(info.strVideoPath))
@@ -1546,7 +1546,7 @@ namespace PowerCam
                 }
             }
 
-            if (nSupportCount == FileList.Count)
+            if (nOtherSizeCount == FileList.Count)
                 return false;
 
             return true;
