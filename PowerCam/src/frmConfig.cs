@@ -705,7 +705,7 @@ namespace PowerCam
             this.lAudioQualityHelp.TabIndex = 11;
             this.lAudioQualityHelp.TabStop = true;
             this.lAudioQualityHelp.Text = "( 說明 )";
-            this.lAudioQualityHelp.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.llAudioQualityHelp_LinkClicked);
+            this.lAudioQualityHelp.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.lAudioQualityHelp_LinkClicked);
             // 
             // tmrGetRecTime
             // 
@@ -1197,7 +1197,7 @@ namespace PowerCam
 
             int nBitrate = 0;
             // A project with content keeps its recorded audio bitrate, and the combo is locked.
-            // llAudioQualityHelp explains this to the user.
+            // lAudioQualityHelp explains this to the user.
             if (!Global.Fsp.IsEmptyProject())
             {
                 nBitrate = Global.Fsp.GetAudioBitrate();
@@ -1593,8 +1593,7 @@ namespace PowerCam
                     {
                         if (cx <= 640)
                         {
-                            String strSize = cmbVideoSize.Items[i].ToString();
-                            _curVideoSize = strSize;
+                            _curVideoSize = cmbVideoSize.Items[i].ToString();
                             break;
                         }
                     }
@@ -1876,19 +1875,19 @@ namespace PowerCam
             //get volume
             if (nvDevStatus == 1 || nvDevStatus == 3)
             {
-                // Nodegit becomes true only if error holds a 0 char. A buffer still all spaces
+                // bEmpty becomes true only if error holds a 0 char. A buffer still all spaces
                 // takes the volume-error path, and the level meter stays off.
-                bool Nodegit = false;
+                bool bEmpty = false;
                 for (int i = 0; i < error.Length; i++)
                 {
                     if (error[i] == 0)
                     {
-                        Nodegit = true;
+                        bEmpty = true;
                         break;
                     }
                 }
 
-                if (Nodegit == false)
+                if (bEmpty == false)
                 {
                     lVolume.Text = Lang.GetResource("frmConfig", "msgGetVolumeError", "");
                     lVolume.ForeColor = Color.Red;
@@ -2070,7 +2069,7 @@ namespace PowerCam
             }
         }
 
-        private void llAudioQualityHelp_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
+        private void lAudioQualityHelp_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             MessageBox.Show(Lang.GetResource("frmConfig", "msglAudioQualityHelp", "Cannot set audio quality if project is not empty."));
         }
@@ -2186,11 +2185,11 @@ namespace PowerCam
         /// </summary>
         private void DisableCloseButton()
         {
-            WinApi.EnableMenuItem(WinApi.GetSystemMenu(this.Handle, false), 0xF060, 1); ;
+            WinApi.EnableMenuItem(WinApi.GetSystemMenu(this.Handle, false), 0xF060, 1);
         }
         private void EnableCloseButton()
         {
-            WinApi.EnableMenuItem(WinApi.GetSystemMenu(this.Handle, false), 0xF060, 0); ;
+            WinApi.EnableMenuItem(WinApi.GetSystemMenu(this.Handle, false), 0xF060, 0);
         }
 
         private void cmbVideoSize_DropDownClosed(object sender, EventArgs e)

@@ -152,29 +152,29 @@ namespace PowerCam
             // when only the account is filled.
             if (this.txtServerIP.Text == "" || this.txtAccount.Text == "" || this.txtPassword.Text == "")
             {
-                string text = "";
+                string strMsg = "";
                 if (this.txtServerIP.Text == "")
                 {
-                    text += this.lUrl.Text;
+                    strMsg += this.lUrl.Text;
                 }
                 if (this.txtAccount.Text == "")
                 {
-                    if (text != "")
+                    if (strMsg != "")
                     {
-                        text += ", ";
+                        strMsg += ", ";
                     }
-                    text += this.lAccount.Text;
+                    strMsg += this.lAccount.Text;
                 }
                 if (this.txtPassword.Text == "")
                 {
-                    if (text != "")
+                    if (strMsg != "")
                     {
-                        text += ", ";
+                        strMsg += ", ";
                     }
-                    text += this.lPassword.Text;
+                    strMsg += this.lPassword.Text;
                 }
-                text = Lang.GetResource(base.Name, "msgMissing", "") + text;
-                MessageBox.Show(text);
+                strMsg = Lang.GetResource(base.Name, "msgMissing", "") + strMsg;
+                MessageBox.Show(strMsg);
                 return false;
             }
 
@@ -193,8 +193,7 @@ namespace PowerCam
                 nameValueCollection["password"] = this.txtPassword.Text;
                 try
                 {
-                    byte[] array = webClient.UploadValues("https://" + this.txtServerIP.Text + "/service/dalvotro/getFolder", nameValueCollection);
-                    String respJson = Encoding.UTF8.GetString(array);
+                    String respJson = Encoding.UTF8.GetString(webClient.UploadValues("https://" + this.txtServerIP.Text + "/service/dalvotro/getFolder", nameValueCollection));
                     if (!this.UpdateCombobox(respJson, bShowFolderChangeMsg))
                         return false;
                     // The reply is stored only after UpdateCombobox accepts it, so a refused or
@@ -227,9 +226,9 @@ namespace PowerCam
                     }
                     return false;
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(e2.Message);
+                    MessageBox.Show(ex.Message);
                     return false;
                 }
             }
@@ -292,25 +291,25 @@ namespace PowerCam
             JObject json = JObject.Parse(strJson);
             // A missing "ret" is treated as success; a false "ret" shows errInfo, or msgFail when
             // absent, and leaves the list untouched.
-            JToken token;
-            if (json.TryGetValue("ret", out token))
+            JToken tokenRet;
+            if (json.TryGetValue("ret", out tokenRet))
             {
-                bool bRet = token.ToObject<bool>();
+                bool bRet = tokenRet.ToObject<bool>();
                 if (!bRet)
                 {
                     string err = Lang.GetResource(this.Name, "msgFail", "");
-                    JToken token2;
-                    if (json.TryGetValue("errInfo", out token2))
+                    JToken tokenErr;
+                    if (json.TryGetValue("errInfo", out tokenErr))
                     {
-                        err = token2.ToString();
+                        err = tokenErr.ToString();
                     }
                     MessageBox.Show(err);
                     return false;
                 }
             }
 
-            JToken token3;
-            if (!json.TryGetValue("folders", out token3))
+            JToken tokenFolders;
+            if (!json.TryGetValue("folders", out tokenFolders))
             {
                 MessageBox.Show("no folders\n" + strJson);
                 return false;
@@ -325,17 +324,17 @@ namespace PowerCam
             }
             this.cmbFolder.Items.Clear();
             bool bSameAsBefore = true;
-            foreach (JProperty current in ((JObject)token3).Properties())
+            foreach (JProperty folder in ((JObject)tokenFolders).Properties())
             {
                 frmDalvoTroUploadConfig.FolderItem item = new FolderItem();
                 // Shown as "# key name", e.g. "# 76b2c39 HQ".
-                item.Text = "# " + current.Name + " " + current.Value;
-                item.Value = current.Name;
+                item.Text = "# " + folder.Name + " " + folder.Value;
+                item.Value = folder.Name;
                 this.cmbFolder.Items.Add(item);
 
                 if (keyList.Count > 0)
                 {
-                    if (keyList[0] != current.Name)
+                    if (keyList[0] != folder.Name)
                         bSameAsBefore = false;
                     keyList.RemoveAt(0);
                 }

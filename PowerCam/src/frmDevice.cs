@@ -125,13 +125,13 @@ namespace PowerCam
                 lAudioNoiseSuppressionLevel.AutoSize = true;
                 // Turn AutoSize on only to measure the label's natural width, then restore the
                 // fixed size. The difference is how much the layout must grow.
-                int l = lAudioNoiseSuppressionLevel.Width;
+                int nNewWidth = lAudioNoiseSuppressionLevel.Width;
                 lAudioNoiseSuppressionLevel.AutoSize = false;
                 lAudioNoiseSuppressionLevel.ClientSize = szOrig;
 
                 // This can be negative if the translated text is shorter. Everything then moves
                 // left and the form shrinks.
-                int nOffset = l - szOrig.Width;
+                int nOffset = nNewWidth - szOrig.Width;
 
                 if (m_nLayoutType == LayoutType.FULL)
                 {
@@ -263,25 +263,25 @@ namespace PowerCam
             cmbAudioQuality.Items.AddRange(aryRes);
 
 
-            int nVidLimitedSize = 0;
+            int nAudioBitrate = 0;
 
             // A non-empty project fixes the audio bitrate, so the quality choice is locked.
             // lAudioQuality.Enabled is later read as the lock flag.
             if (!Global.Fsp.IsEmptyProject())
             {
-                nVidLimitedSize = Global.Fsp.GetAudioBitrate();
+                nAudioBitrate = Global.Fsp.GetAudioBitrate();
 
                 lAudioQuality.Enabled = false;
                 cmbAudioQuality.Enabled = false;
             }
             else
             {
-                nVidLimitedSize = Convert.ToInt32(Global.Fsp.AudioBitrate);
+                nAudioBitrate = Convert.ToInt32(Global.Fsp.AudioBitrate);
             }
 
 
             // 96 maps to 0, 64 to 1 and 32 to 2. Any other bitrate shows index 2.
-            switch (nVidLimitedSize)
+            switch (nAudioBitrate)
             {
                 case 64:
                     cmbAudioQuality.SelectedIndex = 1;
@@ -293,7 +293,7 @@ namespace PowerCam
 
                 default:
                     {
-                        if (nVidLimitedSize == 96)
+                        if (nAudioBitrate == 96)
                             cmbAudioQuality.SelectedIndex = 0;
                         else
                             cmbAudioQuality.SelectedIndex = 2; // (default to normal)
@@ -692,29 +692,29 @@ namespace PowerCam
                     {
                         // Every space-separated token must be "WxH". A token that is not,
                         // including an empty resolution string, makes Convert.ToInt32 throw.
-                        string[] h = av.VideoResolution.Split(' ');
+                        string[] resAry = av.VideoResolution.Split(' ');
 
-                        List<Size> al = new List<Size>();
-                        foreach (string s in h)
+                        List<Size> lstSupportSize = new List<Size>();
+                        foreach (string s in resAry)
                         {
-                            string[] a2 = s.Split('x');
-                            Size sa = new Size(Convert.ToInt32(a2[0]), Convert.ToInt32(a2[1]));
+                            string[] wh = s.Split('x');
+                            Size size = new Size(Convert.ToInt32(wh[0]), Convert.ToInt32(wh[1]));
 							// Sizes are kept only if both dimensions exceed 320x240 and neither
 							// exceeds 1280x720. 640x480 is added, while 320x240 (already listed)
 							// and 1920x1080 are not.
-							if (sa.Width > 320 && sa.Height > 240 && sa.Width <= 1280 && sa.Height <= 720) // 排除320x240以下的
-                                al.Add(sa);
+							if (size.Width > 320 && size.Height > 240 && size.Width <= 1280 && size.Height <= 720) // 排除320x240以下的
+                                lstSupportSize.Add(size);
                         }
 
 						// Sorted by area, ascending. UpdateVideoSize scans from the end and relies
 						// on the largest sizes being last.
-						al.Sort(delegate(Size x, Size y)
+						lstSupportSize.Sort(delegate(Size x, Size y)
 						{
 						    return (x.Width * x.Height).CompareTo(y.Width * y.Height);
 						});
 
-						foreach (Size sa in al)
-                            cmbVideoSize.Items.Add(sa.Width.ToString() + "x" + sa.Height.ToString());
+						foreach (Size size in lstSupportSize)
+                            cmbVideoSize.Items.Add(size.Width.ToString() + "x" + size.Height.ToString());
 
                         break;
                     }
@@ -1297,8 +1297,7 @@ namespace PowerCam
                     {
                         if (nWidth <= 640)
                         {
-                            string str = cmbVideoSize.Items[i].ToString();
-                            _curVideoSize = str;
+                            _curVideoSize = cmbVideoSize.Items[i].ToString();
                             break;
                         }
                     }
