@@ -33,7 +33,7 @@ namespace PowerCam
                                   IntPtr.Zero, //NULL,
                                   IntPtr.Zero, //NULL,
                                   true,
-                                  (UInt32)32, // NORMAL_PRIORITY_CLASS
+                                  WinApi.NORMAL_PRIORITY_CLASS,
                                   IntPtr.Zero, //NULL,
                                   null, //NULL,
                                   ref sInfo,

@@ -40,13 +40,13 @@ namespace PowerCam
             fsp.GetFileHeaderDim(ref nHeaderWidth, ref nHeaderHeight);
             // A header height of zero makes the ratio infinite or NaN, and the later integer
             // divisions by height throw.
-            float fDimRatio = (float)nHeaderWidth / (float)nHeaderHeight;
+            float fDimRatio = (float)nHeaderWidth / nHeaderHeight;
             int nDimX = 0;
             int nDimY = 0;
 
             // A frame wider than the content is limited by height; otherwise width limits it, with
             // height clamped as well.
-            if ((float)FsFrame.Width / (float)FsFrame.Height > fDimRatio)
+            if ((float)FsFrame.Width / FsFrame.Height > fDimRatio)
             {
                 nDimY = FsFrame.Height - nAcceptBorderH - nAcceptBorderW * 2;
                 nDimX = nDimY * nHeaderWidth / nHeaderHeight;

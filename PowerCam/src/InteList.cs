@@ -255,7 +255,7 @@ namespace PowerCam
                     }
                 }
 
-                if ((int)((item.m_nPosEnd - item.m_nPos + 500) / 1000) >= nfloorSec)
+                if ((item.m_nPosEnd - item.m_nPos + 500) / 1000 >= nfloorSec)
                 {
                     listInteItem.Add(item);
                 }

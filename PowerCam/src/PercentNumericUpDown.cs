@@ -140,13 +140,13 @@ namespace PowerCam
 			if (m_bChangingVol) return;
 			if (txtVolPct.Text == "") return;
 			m_bChangingVol = true;
-			VolUpDown.Value = (decimal)System.Convert.ToInt32(txtVolPct.Text);
+			VolUpDown.Value = System.Convert.ToInt32(txtVolPct.Text);
 			m_bChangingVol = false;
 		}
 
 		public void SetVolume(int nValue)
 		{
-			VolUpDown.Value = (decimal)nValue;
+			VolUpDown.Value = nValue;
 		}
 
 		public int GetVolume()
