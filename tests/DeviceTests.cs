@@ -8,12 +8,12 @@ using Xunit;
 namespace PowerCam.Tests
 {
     /// <summary>
-    /// The recording dialogs (jobs P1, P2) on the stand-in devices, the status strip (P10) and the
-    /// keyboard hook (P21), used as a user would.
+    /// The recording dialogs on the stand-in devices, the status strip and the keyboard hook, used as a
+    /// user would.
     /// </summary>
     public class DeviceTests
     {
-        // P1: the devices are listed; the camera size chosen is saved into the registry and the project.
+        // The devices are listed; the camera size chosen is saved into the registry and the project.
         [Fact]
         public void ConfigSavesVideoSize()
         {
@@ -43,7 +43,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // P2: a project with chapters keeps its camera size (the change is refused); one without
+        // A project with chapters keeps its camera size (the change is refused); one without
         // takes the new size.
         [Fact]
         public void DeviceSizeChangeRefusedOnlyWithIndexes()
@@ -82,7 +82,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // P10: the text shows with the spinner; Cancel raises its event once and is then disabled.
+        // The text shows with the spinner; Cancel raises its event once and is then disabled.
         [Fact]
         public void StatusSpinsAndCancelsOnce()
         {
@@ -110,7 +110,7 @@ namespace PowerCam.Tests
         [DllImport("libuser32.so")]
         internal static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, UIntPtr dwExtraInfo);
 
-        // P21: a key released while hooked raises KeyUp with that key; after unhook nothing is raised.
+        // A key released while hooked raises KeyUp with that key; after unhook nothing is raised.
         [Fact]
         public void KeyHookRaisesKeyUpUntilUnhooked()
         {

@@ -29,7 +29,7 @@ namespace PowerCam.Tests
             return Enumerable.Range(0, grid.Rows()).Select(i => grid.GetTitle(i)).ToArray();
         }
 
-        // P17: insert, edit and delete chapters, then undo and redo them step by step.
+        // Insert, edit and delete chapters, then undo and redo them step by step.
         [Fact]
         public void EditUndoRedo()
         {

@@ -7,7 +7,7 @@ namespace PowerCam.Tests
 {
     public class HelperTests
     {
-        // P22: quiz and subtitle nodes are written to the project XML and parsed back.
+        // Quiz and subtitle nodes are written to the project XML and parsed back.
         [Fact]
         public void QuizAndSubtitleXmlRoundTrip()
         {
@@ -56,7 +56,7 @@ namespace PowerCam.Tests
                 listBack.ConvertAll(s => s.m_nBeginTime + "-" + s.m_nEndTime + " " + s.m_strText));
         }
 
-        // P22: cutting 5000-8000 out of the timeline fixes every subtitle it touches.
+        // Cutting 5000-8000 out of the timeline fixes every subtitle it touches.
         [Fact]
         public void CutSegmentFixesSubtitles()
         {

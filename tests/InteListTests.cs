@@ -6,7 +6,7 @@ namespace PowerCam.Tests
 {
     public class InteListTests
     {
-        // P18: an index file is loaded, filtered by keyword and saved back.
+        // An index file is loaded, filtered by keyword and saved back.
         [Fact]
         public void LoadFilterAndSave()
         {

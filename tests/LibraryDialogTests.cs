@@ -15,12 +15,12 @@ using Xunit;
 namespace PowerCam.Tests
 {
     /// <summary>
-    /// The library's dialogs (jobs P3-P13), used as a user would: values put into their controls,
+    /// The library's dialogs, used as a user would: values put into their controls,
     /// their buttons clicked; the settings they write are put back afterwards.
     /// </summary>
     public class LibraryDialogTests
     {
-        // P3: the style chosen is written as the two registry flags.
+        // The style chosen is written as the two registry flags.
         [Fact]
         public void CursorStyleSaved()
         {
@@ -36,7 +36,7 @@ namespace PowerCam.Tests
             Assert.Equal("1", FsRegistry.GetSetting("configure", "chkCursorYellowBG"));
         }
 
-        // P4: a missing field is named; the folders come from the upload server stand-in, the
+        // A missing field is named; the folders come from the upload server stand-in, the
         // searchable list filters them, and Save stores the choice hex-encoded.
         // (Needs stubs/upload/make_cert.sh run once, as root.)
         [Fact]
@@ -106,7 +106,7 @@ namespace PowerCam.Tests
             }
         }
 
-        // P5: the frame window covers the rectangle given.
+        // The frame window covers the rectangle given.
         [Fact]
         public void MonitorAreaPlacedOnRectangle()
         {
@@ -118,7 +118,7 @@ namespace PowerCam.Tests
             }
         }
 
-        // P7: the volume slider and "don't prompt" are saved.
+        // The volume slider and "don't prompt" are saved.
         [Fact]
         public void VolumeAndDontPromptSaved()
         {
@@ -141,7 +141,7 @@ namespace PowerCam.Tests
             Assert.Equal("0", FsRegistry.GetSetting("configure", "chkLowVolDetect"));
         }
 
-        // P8: Set reports the time entered, in ms.
+        // Set reports the time entered, in ms.
         [Fact]
         public void SetPosReportsTimeEntered()
         {
@@ -156,7 +156,7 @@ namespace PowerCam.Tests
             Assert.Equal(83500, nPos);
         }
 
-        // P9: Set reports the volume typed, the scope chosen and the starting volume.
+        // Set reports the volume typed, the scope chosen and the starting volume.
         [Fact]
         public void SetVolReportsVolumeAndScope()
         {
@@ -173,7 +173,7 @@ namespace PowerCam.Tests
             Assert.Equal(new object[] { 150, true, 80 }, new object[] { ev.Vol, ev.ApplyAll, ev.InitVol });
         }
 
-        // P12: the email is asked for; with it, Submit hands the dump and the email to the upload
+        // The email is asked for; with it, Submit hands the dump and the email to the upload
         // and closes once the upload finished.
         [Fact]
         public void DumpUploadSubmitted()
@@ -198,7 +198,7 @@ namespace PowerCam.Tests
             Assert.Contains(" \"\" \"ann@example.com\" \"\" ", strLine);
         }
 
-        // P13: a title is required; the attributes entered are saved into the project file.
+        // A title is required; the attributes entered are saved into the project file.
         [Fact]
         public void AbstractSavedIntoProject()
         {

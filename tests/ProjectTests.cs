@@ -13,7 +13,7 @@ namespace PowerCam.Tests
             return "<item><title>" + strTitle + "</title><recdate>2024/3/1</recdate><pos>" + nPos + "</pos></item>";
         }
 
-        // P15: a project folder's project.fsp is loaded into Global.Fsp, edited, saved and read back.
+        // A project folder's project.fsp is loaded into Global.Fsp, edited, saved and read back.
         [Fact]
         public void FspLoadEditSaveRoundTrip()
         {
@@ -70,7 +70,7 @@ namespace PowerCam.Tests
             Assert.Empty(boxes.Texts);
         }
 
-        // P14: a new .ecmx is created through Project.OpenProject, then saved with media and reopened.
+        // A new .ecmx is created through Project.OpenProject, then saved with media and reopened.
         [Fact]
         public void NewProjectSavedAndReopened()
         {

@@ -8,7 +8,7 @@ namespace PowerCam.Tests
 {
     public class SettingsTests
     {
-        // P19: plain and hex-encoded settings, and the recent-project list.
+        // Plain and hex-encoded settings, and the recent-project list.
         [Fact]
         public void SettingsAndRecentProjects()
         {
@@ -40,7 +40,7 @@ namespace PowerCam.Tests
             }
         }
 
-        // P20: the 30-day trial counts from the install date and cannot be restarted.
+        // The 30-day trial counts from the install date and cannot be restarted.
         [Fact]
         public void TrialRules()
         {

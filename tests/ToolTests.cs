@@ -12,7 +12,7 @@ namespace PowerCam.Tests
 {
     public class ToolTests
     {
-        // P11: the maker's tools run with their arguments and the call returns once they exit.
+        // The maker's tools run with their arguments and the call returns once they exit.
         [Fact]
         public void ExecCmdRunsToolAndWaits()
         {
@@ -42,7 +42,7 @@ namespace PowerCam.Tests
             Assert.True(Task.Run(() => Assert.False(CExec.Exec("\"" + Global.AppPath + "\\missing.exe\""))).Wait(10000));
         }
 
-        // P16: probe, decode, keyframes and cut on a 4 s clip (keyframe each second, mono 44.1 kHz audio).
+        // Probe, decode, keyframes and cut on a 4 s clip (keyframe each second, mono 44.1 kHz audio).
         [Fact]
         public void MediaHelpersOnClip()
         {
