@@ -170,24 +170,19 @@ namespace zaldaTo
 			// Hides the title-bar close box so the only way out is the button.
 			base.ControlBox = false;
 			this.m_strMp3Folder = Global.SingleProjectFile + ".mp3";
-			int num = 0;
+			int nSuffix = 0;
 			// Never reuses an existing folder. The name tries X.mp3, then X.mp3(1), X.mp3(2) and
 			// so on.
 			while (Directory.Exists(this.m_strMp3Folder))
 			{
-				num++;
-				this.m_strMp3Folder = Global.SingleProjectFile + ".mp3(" + num.ToString() + ")";
+				nSuffix++;
+				this.m_strMp3Folder = Global.SingleProjectFile + ".mp3(" + nSuffix.ToString() + ")";
 			}
 			this.m_strFinish = Lang.GetResource("frmCommon", "msgFinish", "");
 			this.m_strCancel = Lang.GetResource("frmCommon", "msgCancel", "");
 			this.m_strExit = Lang.GetResource("frmCommon", "btnExit", "");
 			Lang.FormCultureLanguage(this);
-			this.lPath.Text = string.Concat(new string[]
-			{
-				this.lPath.Text,
-				" ",
-				this.m_strMp3Folder
-			});
+			this.lPath.Text = this.lPath.Text + " " + this.m_strMp3Folder;
 			// The export starts from the timer tick, not from Load, so the dialog is already
 			// shown.
 			this.Timer1.Enabled = true;
@@ -203,12 +198,12 @@ namespace zaldaTo
 			{
 				MessageBox.Show(this, Lang.GetResource(this.Name, "msgNotSupportBGM", ""));
 			}
-			foreach (FspIndex current in Global.Fsp.IndexList)
+			foreach (FspIndex fspIndex in Global.Fsp.IndexList)
 			{
 				// Only index entries with an empty Url become chapters.
-				if (current.Url == "")
+				if (fspIndex.Url == "")
 				{
-					this.m_listIndex.Add(new FspIndex(current.Title, current.Pos, current.RecDate, "", ""));
+					this.m_listIndex.Add(new FspIndex(fspIndex.Title, fspIndex.Pos, fspIndex.RecDate, "", ""));
 				}
 			}
 			this.m_nTotalDuration = Global.Fsp.Duration;
@@ -241,45 +236,25 @@ namespace zaldaTo
 			{
 				for (int i = 0; i < this.m_listIndex.Count - 1; i++)
 				{
-					StreamWriter expr_42 = streamWriter;
-					string[] expr_25 = new string[8];
-					expr_25[0] = this.m_listIndex[i].Pos.ToString();
-					expr_25[1] = ",";
-					expr_25[2] = this.m_listIndex[i + 1].Pos.ToString();
-					expr_25[3] = ",";
-					expr_25[4] = this.m_strMp3Folder;
-					expr_25[5] = "\\media";
-					expr_25[6] = i.ToString();
-					expr_25[7] = ".ecmx";
-					expr_42.WriteLine(string.Concat(expr_25));
+					streamWriter.WriteLine(this.m_listIndex[i].Pos.ToString() + "," + this.m_listIndex[i + 1].Pos.ToString() + "," + this.m_strMp3Folder + "\\media" + i.ToString() + ".ecmx");
 				}
-				StreamWriter expr_F2 = streamWriter;
-				object[] expr_E5 = new object[8];
-				expr_E5[0] = this.m_listIndex[this.m_listIndex.Count - 1].Pos.ToString();
-				expr_E5[1] = ",";
-				expr_E5[2] = this.m_nTotalDuration;
-				expr_E5[3] = ",";
-				expr_E5[4] = this.m_strMp3Folder;
-				expr_E5[5] = "\\media";
-				expr_E5[6] = (this.m_listIndex.Count - 1).ToString();
-				expr_E5[7] = ".ecmx";
-				expr_F2.WriteLine(string.Concat(expr_E5));
+				streamWriter.WriteLine(this.m_listIndex[this.m_listIndex.Count - 1].Pos.ToString() + "," + this.m_nTotalDuration.ToString() + "," + this.m_strMp3Folder + "\\media" + (this.m_listIndex.Count - 1).ToString() + ".ecmx");
 			}
 			this.m_bFinish = false;
 			this.fsEditor.Split(Global.SingleProjectFile, this.m_strMp3Folder + "\\split.txt");
 			int splitFrameTime = this.fsEditor.SplitFrameTime;
-			string resource = Lang.GetResource(this.Name, "txtSplit", "");
+			string strSplit = Lang.GetResource(this.Name, "txtSplit", "");
 			this.txtSplit.ForeColor = Color.Black;
 			while (!this.m_bFinish)
 			{
-				this.ProgressBar1.Value = (int)((long)splitFrameTime * 100L / (long)this.m_nTotalDuration);
-				double num = 100.0 * (double)splitFrameTime / (double)this.m_nTotalDuration;
-				this.txtSplit.Text = resource + " ... " + num.ToString("00.00") + "%";
+				this.ProgressBar1.Value = (int)(splitFrameTime * 100L / this.m_nTotalDuration);
+				double dPercent = 100.0 * splitFrameTime / this.m_nTotalDuration;
+				this.txtSplit.Text = strSplit + " ... " + dPercent.ToString("00.00") + "%";
 				if (this.m_bCancel)
 				{
 					this.fsEditor.CancelSplit();
 					this.txtSplit.ForeColor = Color.FromArgb(96, 96, 96);
-					this.txtSplit.Text = resource + " ... " + this.m_strCancel;
+					this.txtSplit.Text = strSplit + " ... " + this.m_strCancel;
 					return false;
 				}
 				// Keeps the UI responsive so a Cancel click or Escape can reach m_bCancel between
@@ -290,7 +265,7 @@ namespace zaldaTo
 			}
 			this.ProgressBar1.Value = 100;
 			this.txtSplit.ForeColor = Color.FromArgb(96, 96, 96);
-			this.txtSplit.Text = resource + " ... " + this.m_strFinish;
+			this.txtSplit.Text = strSplit + " ... " + this.m_strFinish;
 			Global.FsDeleteFile(this.m_strMp3Folder + "\\split.txt");
 			return true;
 		}
@@ -302,141 +277,125 @@ namespace zaldaTo
 
 		private bool ConvertFile()
 		{
-			int num = 0;
-			string resource = Lang.GetResource(this.Name, "txtConvert", "");
+			int nProcessedTime = 0;
+			string strConvert = Lang.GetResource(this.Name, "txtConvert", "");
 			this.txtConvert.ForeColor = Color.Black;
 			for (int i = 0; i < this.m_listIndex.Count; i++)
 			{
-				string text = this.m_strMp3Folder + "\\media" + i.ToString() + ".ecmx";
-				string text2 = string.Concat(new string[]
+				string strMediaFile = this.m_strMp3Folder + "\\media" + i.ToString() + ".ecmx";
+				string strMp3File = this.m_strMp3Folder + "\\" + (i + 1).ToString() + "_" + this.m_listIndex[i].Title + ".mp3";
+				if (this.SpecialCharExists(this.m_listIndex[i].Title) || strMp3File.Length > 250)
 				{
-					this.m_strMp3Folder,
-					"\\",
-					(i + 1).ToString(),
-					"_",
-					this.m_listIndex[i].Title,
-					".mp3"
-				});
-				if (this.SpecialCharExists(this.m_listIndex[i].Title) || text2.Length > 250)
-				{
-					text2 = string.Concat(new string[]
-					{
-						this.m_strMp3Folder,
-						"\\",
-						(i + 1).ToString(),
-						"_index_",
-						(i + 1).ToString(),
-						".mp3"
-					});
+					strMp3File = this.m_strMp3Folder + "\\" + (i + 1).ToString() + "_index_" + (i + 1).ToString() + ".mp3";
 				}
-				int length = FsApi.GetLength(text);
-				int num2 = Fs2Mp3(text, text2);
-				num2 = Fs2Mp3FrameTime();
-				while (num2 != -1)
+				int length = FsApi.GetLength(strMediaFile);
+				int nFrameTime = Fs2Mp3(strMediaFile, strMp3File);
+				nFrameTime = Fs2Mp3FrameTime();
+				while (nFrameTime != -1)
 				{
-					this.ProgressBar1.Value = (int)((long)(num2 + num) * 100L / (long)this.m_nTotalDuration);
-					double num3 = 100.0 * (double)(num2 + num) / (double)this.m_nTotalDuration;
-					this.txtConvert.Text = resource + " ... " + num3.ToString("00.00") + "%";
+					this.ProgressBar1.Value = (int)((nFrameTime + nProcessedTime) * 100L / this.m_nTotalDuration);
+					double dPercent = 100.0 * (nFrameTime + nProcessedTime) / this.m_nTotalDuration;
+					this.txtConvert.Text = strConvert + " ... " + dPercent.ToString("00.00") + "%";
 					if (this.m_bCancel)
 					{
 						StopFs2Mp3();
 						this.txtConvert.ForeColor = Color.FromArgb(96, 96, 96);
-						this.txtConvert.Text = resource + " ... " + this.m_strCancel;
+						this.txtConvert.Text = strConvert + " ... " + this.m_strCancel;
 						return false;
 					}
 					Application.DoEvents();
 					Thread.Sleep(300);
-					num2 = Fs2Mp3FrameTime();
+					nFrameTime = Fs2Mp3FrameTime();
 				}
-				Global.FsDeleteFile(text);
-				num += length;
+				Global.FsDeleteFile(strMediaFile);
+				nProcessedTime += length;
 			}
 			this.ProgressBar1.Value = 100;
 			this.txtConvert.ForeColor = Color.FromArgb(96, 96, 96);
-			this.txtConvert.Text = resource + " ... " + this.m_strFinish;
+			this.txtConvert.Text = strConvert + " ... " + this.m_strFinish;
 			this.cmdCancel.Enabled = false;
 			return true;
 		}
 
 		private bool SplitAndConvertFile()
 		{
-			int num = 0;
-			string resource = Lang.GetResource(this.Name, "txtConvert", "");
+			int nProcessedTime = 0;
+			string strConvert = Lang.GetResource(this.Name, "txtConvert", "");
 			this.txtConvert.ForeColor = Color.Black;
-			float num2 = 0.4f;
-			float num3 = 0.6f;
+			float fExtractShare = 0.4f;
+			float fEncodeShare = 0.6f;
 			// With no chapters, the loop is skipped and an empty folder is kept as a success.
 			for (int i = 0; i < this.m_listIndex.Count; i++)
 			{
-				string text = this.m_strMp3Folder + "\\" + (i + 1).ToString() + "_" + this.m_listIndex[i].Title + ".wav";
+				string strWavFile = this.m_strMp3Folder + "\\" + (i + 1).ToString() + "_" + this.m_listIndex[i].Title + ".wav";
 				// Titles with characters Windows forbids in file names, or paths over 250
 				// characters, fall back to a numbered name.
-				if (this.SpecialCharExists(this.m_listIndex[i].Title) || text.Length > 250)
+				if (this.SpecialCharExists(this.m_listIndex[i].Title) || strWavFile.Length > 250)
 				{
-					text = this.m_strMp3Folder + "\\" + (i + 1).ToString() + "_index_" + (i + 1).ToString() + ".wav";
+					strWavFile = this.m_strMp3Folder + "\\" + (i + 1).ToString() + "_index_" + (i + 1).ToString() + ".wav";
 				}
 				// The mp3 name is derived from the wav name, so it inherits the fallback.
-				string text2 = Path.ChangeExtension(text, "mp3");
-				int num4 = this.m_listIndex[i].Pos;
+				string strMp3File = Path.ChangeExtension(strWavFile, "mp3");
+				int nStartPos = this.m_listIndex[i].Pos;
 				// The last chapter runs to the end of the project.
-				int num5 = (i == this.m_listIndex.Count - 1) ? this.m_nTotalDuration : this.m_listIndex[i + 1].Pos;
-				int num6 = num5 - num4;
-				int num7 = FsApi.fs2wav(Global.ProjectFolder + "\\project.fsp", text, "", 0, 0, num4, num5);
-				num7 = FsApi.getFs2wavStatus();
-				while (num7 != -1)
+				int nEndPos = (i == this.m_listIndex.Count - 1) ? this.m_nTotalDuration : this.m_listIndex[i + 1].Pos;
+				int nSpan = nEndPos - nStartPos;
+				int nStatus = FsApi.fs2wav(Global.ProjectFolder + "\\project.fsp", strWavFile, "", 0, 0, nStartPos, nEndPos);
+				nStatus = FsApi.getFs2wavStatus();
+				while (nStatus != -1)
 				{
 					// Extraction counts as the first 40% of each chapter's span, and the status is
 					// read as a position on the project timeline. For example, with a total of
-					// 1000, a chapter from 200 to 500 (num 200) and status 350, the bar shows 100
-					// * (200 + 150 * 0.4) / 1000 = 26%.
-					double num8 = 100.0 * (num + (num7 - num) * num2) / (double)this.m_nTotalDuration;
-					this.ProgressBar1.Value = (int)num8;
-					this.txtConvert.Text = resource + " ... " + num8.ToString("00.00") + "%";
+					// 1000, a chapter from 200 to 500 (nProcessedTime 200) and status 350, the bar
+					// shows 100 * (200 + 150 * 0.4) / 1000 = 26%.
+					double dPercent = 100.0 * (nProcessedTime + (nStatus - nProcessedTime) * fExtractShare) / this.m_nTotalDuration;
+					this.ProgressBar1.Value = (int)dPercent;
+					this.txtConvert.Text = strConvert + " ... " + dPercent.ToString("00.00") + "%";
 					if (this.m_bCancel)
 					{
 						FsApi.stopFs2wav();
 						this.txtConvert.ForeColor = Color.FromArgb(96, 96, 96);
-						this.txtConvert.Text = resource + " ... " + this.m_strCancel;
+						this.txtConvert.Text = strConvert + " ... " + this.m_strCancel;
 						return false;
 					}
 					Application.DoEvents();
 					Thread.Sleep(300);
-					num7 = FsApi.getFs2wavStatus();
+					nStatus = FsApi.getFs2wavStatus();
 				}
-				CFFmpegAudioDecoder cFFmpegAudioDecoder = new CFFmpegAudioDecoder();
-				cFFmpegAudioDecoder.Start(text, text2);
-				int num9 = 0;
+				CFFmpegAudioDecoder decoder = new CFFmpegAudioDecoder();
+				decoder.Start(strWavFile, strMp3File);
+				int nProgress = 0;
 				// The loop ends when the decoder reports 100. A negative value is a failed chapter,
 				// and a cancel stops the export; both end it with no mp3 for this chapter.
-				while (num9 < 100)
+				while (nProgress < 100)
 				{
-					num9 = cFFmpegAudioDecoder.GetProgress();
-					if (num9 < 0)
+					nProgress = decoder.GetProgress();
+					if (nProgress < 0)
 					{
 						return false;
 					}
 					if (this.m_bCancel)
 					{
 						this.txtConvert.ForeColor = Color.FromArgb(96, 96, 96);
-						this.txtConvert.Text = resource + " ... " + this.m_strCancel;
+						this.txtConvert.Text = strConvert + " ... " + this.m_strCancel;
 						return false;
 					}
-					// Encoding fills the remaining 60% of the span. With span 300, num 200 and
-					// decoder progress 50, this gives 100 * (200 + 120 + 90) / 1000 = 41%.
-					double num8 = 100.0 * (num + num6 * num2 + num6 * num9 * num3 / 100.0) / (double)this.m_nTotalDuration;
-					this.ProgressBar1.Value = (int)num8;
-					this.txtConvert.Text = resource + " ... " + num8.ToString("00.00") + "%";
+					// Encoding fills the remaining 60% of the span. With span 300, nProcessedTime 200
+					// and decoder progress 50, this gives 100 * (200 + 120 + 90) / 1000 = 41%.
+					double dPercent = 100.0 * (nProcessedTime + nSpan * fExtractShare + nSpan * nProgress * fEncodeShare / 100.0) / this.m_nTotalDuration;
+					this.ProgressBar1.Value = (int)dPercent;
+					this.txtConvert.Text = strConvert + " ... " + dPercent.ToString("00.00") + "%";
 					Application.DoEvents();
 					Thread.Sleep(100);
 				}
-				Global.FsDeleteFile(text);
-				// num holds the total span of finished chapters and is the base for the progress
-				// figures.
-				num += num6;
+				Global.FsDeleteFile(strWavFile);
+				// nProcessedTime holds the total span of finished chapters and is the base for the
+				// progress figures.
+				nProcessedTime += nSpan;
 			}
 			this.ProgressBar1.Value = 100;
 			this.txtConvert.ForeColor = Color.FromArgb(96, 96, 96);
-			this.txtConvert.Text = resource + " ... " + this.m_strFinish;
+			this.txtConvert.Text = strConvert + " ... " + this.m_strFinish;
 			this.cmdCancel.Enabled = false;
 			return true;
 		}
