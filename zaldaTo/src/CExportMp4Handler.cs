@@ -53,8 +53,8 @@ namespace zaldaTo
                     {
                         timeStart += "time=".Length;
                         int timeEnd = cmdLastLine.IndexOf(" ", timeStart);
-                        string s0 = cmdLastLine.Substring(timeStart, timeEnd - timeStart);
-                        m_nCurProcessTime = PowerCam.FsTime.GetMillisec(s0);
+                        string strTime = cmdLastLine.Substring(timeStart, timeEnd - timeStart);
+                        m_nCurProcessTime = PowerCam.FsTime.GetMillisec(strTime);
                     }
                 }
 

@@ -74,7 +74,7 @@ namespace zaldaTo
 				// Step 1 counts each clip's span once for the TS pass and the whole Duration once
 				// for the join, hence Duration * 2. This is mapped onto 80–100: TS done (60000)
 				// plus a join at 30000 gives 90000 / 120000 = 0.75, which returns 95.
-				nProgress = (double)(m_nProcessedTime + m_nCurProcessTime) / (double)(Global.Fsp.Duration * 2);
+				nProgress = (double)(m_nProcessedTime + m_nCurProcessTime) / (Global.Fsp.Duration * 2);
 				nProgress = Math.Max(nProgress, 0);
 				nProgress = Math.Min(nProgress, 1);
 

@@ -236,7 +236,7 @@ namespace zaldaTo
                 // 100L makes the product a long, so retValu * 100 cannot overflow int; for
                 // example, 1,500,000 of 3,000,000 gives 50.
                 ProgressBar1.Value = (int)(retValu * 100L / lTotalConvertTime);
-                double Progress = (double)100 * (double)retValu / lTotalConvertTime;
+                double Progress = 100.0 * retValu / lTotalConvertTime;
 
                 txtConvert.Text = strConvertDalvoTro7 + " ... " + Progress.ToString("00.00") + "%";
                 if (bCancel)
@@ -290,7 +290,7 @@ namespace zaldaTo
                     ThumbCreate2(strDalvoTro7Folder + "\\media.fs", strThumbList, "thumbnails", 120, 90);
                     // ThumbTime returns -1 once the 120x90 thumbnails are done, and until then the
                     // UI keeps pumping messages.
-                    for (int nFlag = ThumbTime(); nFlag != -1; nFlag = ThumbTime())
+                    for (int nThumbTime = ThumbTime(); nThumbTime != -1; nThumbTime = ThumbTime())
                     {
                         Application.DoEvents();
                         Thread.Sleep(200);
@@ -413,7 +413,7 @@ namespace zaldaTo
             while (retValu >= 0)
             {
                 ProgressBar1.Value = (int)(retValu * 100L / lTotalConvertTime);
-                double Progress = (double)100 * (double)retValu / lTotalConvertTime;
+                double Progress = 100.0 * retValu / lTotalConvertTime;
 
                 txtConvert.Text = strConvertDalvoTro9 + " ... " + Progress.ToString("00.00") + "%";
                 if (bCancel)

@@ -389,7 +389,7 @@ namespace zaldaTo
 		{
 			// Maps the cursor x to a value. On the 300-pixel slider, x = 150 gives round(150 / 300
 			// * 100) = 50. Positions past either end are clamped to Minimum or Maximum.
-			int nValue = (int)System.Math.Round((double)nX / (double)sldVolume.Width * (sldVolume.Maximum - sldVolume.Minimum));
+			int nValue = (int)System.Math.Round((double)nX / sldVolume.Width * (sldVolume.Maximum - sldVolume.Minimum));
 			nValue = System.Math.Min(nValue, sldVolume.Maximum);
 			nValue = System.Math.Max(nValue, sldVolume.Minimum);
 			sldVolume.Value = nValue;

@@ -88,11 +88,11 @@ namespace zaldaTo
         {
             this.ControlBox = false;
             this.m_strDalvoTro7Folder = Global.SingleProjectFile + ".e7";
-            int xyz = 0;
+            int nSuffix = 0;
             while (Directory.Exists(this.m_strDalvoTro7Folder))
             {
-                xyz++;
-                this.m_strDalvoTro7Folder = Global.SingleProjectFile + ".e7(" + xyz.ToString() + ")";
+                nSuffix++;
+                this.m_strDalvoTro7Folder = Global.SingleProjectFile + ".e7(" + nSuffix.ToString() + ")";
             }
             this.m_strCancel = Lang.GetResource("frmCommon", "msgCancel", "");
             this.m_strExit = Lang.GetResource("frmCommon", "btnExit", "");

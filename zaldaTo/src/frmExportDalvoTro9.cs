@@ -159,13 +159,13 @@ namespace zaldaTo
             // the conversion keeps processing messages.
             this.Timer1.Enabled = false;
 
-            int xyz = 0;
+            int nSuffix = 0;
             // This picks the first free name, for example "X.ecm", then "X(1).ecm", then
             // "X(2).ecm".
             while (File.Exists(this.m_strDalvoTro9File))
             {
-                xyz++;
-                this.m_strDalvoTro9File = Global.SingleProjectFile + "(" + xyz.ToString() + ").ecm";
+                nSuffix++;
+                this.m_strDalvoTro9File = Global.SingleProjectFile + "(" + nSuffix.ToString() + ").ecm";
             }
             this.lPath.Text += " " + this.m_strDalvoTro9File;
 

@@ -589,7 +589,7 @@ namespace zaldaTo
             txtHeight.Text = m_nFsHeight.ToString();
             lTip.Visible = false;
             
-            int nTotalSeconds = (int)(Global.Fsp.Duration / 1000);
+            int nTotalSeconds = Global.Fsp.Duration / 1000;
             
             // The custom box starts at GetHighQualityBitrate's value for the project size.
             TxtCustomBitrate.Text = GetHighQualityBitrate(m_nFsWidth, m_nFsHeight, nTotalSeconds).ToString();
@@ -769,11 +769,10 @@ namespace zaldaTo
                         // config.js holds the statement "var config = " followed by the JSON, not
                         // bare JSON. The text goes through Global.StringToUnicode first. Any write
                         // error is swallowed and the export carries on.
-                        using(StreamWriter text = new StreamWriter(m_strMp4Folder + "\\config.js"))
+                        using(StreamWriter configWriter = new StreamWriter(m_strMp4Folder + "\\config.js"))
                         {
-                            String xString = "var config = ";
-                            text.Write(xString + Global.StringToUnicode(sb.ToString()));
-                            text.Close();
+                            configWriter.Write("var config = " + Global.StringToUnicode(sb.ToString()));
+                            configWriter.Close();
                         }
                     }
                     catch (Exception)
@@ -955,7 +954,7 @@ namespace zaldaTo
         /// </summary>
         private void GenerateQuesConfigJS()
         {
-            using (StreamWriter text = new StreamWriter(m_strMp4Folder + "\\config_quiz.js"))
+            using (StreamWriter quizWriter = new StreamWriter(m_strMp4Folder + "\\config_quiz.js"))
             {
                 StringBuilder sb = new StringBuilder();
                 using (StringWriter sw = new StringWriter(sb))
@@ -1001,13 +1000,13 @@ namespace zaldaTo
                     writer.WriteEndObject();
                     writer.Flush();
                     
-                    text.Write("var quizConfig = {};");
-                    text.Write("quizConfig.quiz = " + Global.StringToUnicode(GenerateQuesJS()) + ";");
-                    text.Write("quizConfig.lang = " + Global.StringToUnicode(sb.ToString()) + ";");
+                    quizWriter.Write("var quizConfig = {};");
+                    quizWriter.Write("quizConfig.quiz = " + Global.StringToUnicode(GenerateQuesJS()) + ";");
+                    quizWriter.Write("quizConfig.lang = " + Global.StringToUnicode(sb.ToString()) + ";");
                     // param is fixed: an empty submit URL, no answered questions and an empty
                     // session id.
-                    text.Write("quizConfig.param = {\"videoQuesSubmitUrl\": \"\", \"answeredQId\": {}, \"sessionID\": \"\"};");
-                    text.Close();
+                    quizWriter.Write("quizConfig.param = {\"videoQuesSubmitUrl\": \"\", \"answeredQId\": {}, \"sessionID\": \"\"};");
+                    quizWriter.Close();
                 }
             }
         }
@@ -1370,7 +1369,7 @@ namespace zaldaTo
                 
                 // Doubles keep the slope fractional; the sum is truncated to int.
                 double coef = ((nHighBitrate - nBaseBitrate) / (nHighPixelCount - nBasePixelCount));
-                nVbps = (int)(nBaseBitrate + ((double)(nPixelCount - nBasePixelCount) * coef));
+                nVbps = (int)(nBaseBitrate + ((nPixelCount - nBasePixelCount) * coef));
             }
             
             return nVbps;
@@ -1615,7 +1614,7 @@ namespace zaldaTo
                 if( m_nSrcFsWidth != nWidth || m_nSrcFsHeight != nHeight )
                 {
                     // The smaller ratio keeps the scaled inset inside the frame on both axes.
-                    float fScale = Math.Min((float)nWidth / (float)m_nSrcFsWidth, (float)nHeight / (float)m_nSrcFsHeight);
+                    float fScale = Math.Min((float)nWidth / m_nSrcFsWidth, (float)nHeight / m_nSrcFsHeight);
                     nSubVideoWidth = (int)(nSubVideoWidth * fScale);
                     nSubVideoHeight = (int)(nSubVideoHeight * fScale);
                 }
