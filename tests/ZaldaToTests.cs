@@ -103,7 +103,7 @@ namespace PowerCam.Tests
             };
         }
 
-        // Z1: fs2mp4: Publish makes the <ecmx>.mp4 folder with the media, its cover and the player's files.
+        // fs2mp4: Publish makes the <ecmx>.mp4 folder with the media, its cover and the player's files.
         [Fact]
         public void Mp4PublishMakesPlayerFolder()
         {
@@ -127,7 +127,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // Z2: fs2mp3 works by itself: one mp3 per chapter, named after the chapter.
+        // fs2mp3 works by itself: one mp3 per chapter, named after the chapter.
         [Fact]
         public void Mp3OnePerChapter()
         {
@@ -143,7 +143,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // Z3: fs2ec9 writes the older format's project beside the .ecmx.
+        // fs2ec9 writes the older format's project beside the .ecmx.
         [Fact]
         public void DalvoTro9ExportWritesEcm()
         {
@@ -157,7 +157,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // Z4: fs2ec7 refuses a recording larger than 1920x1080 with its message and makes no package.
+        // fs2ec7 refuses a recording larger than 1920x1080 with its message and makes no package.
         [Fact]
         public void DalvoTro7RefusesHighResolution()
         {
@@ -182,7 +182,7 @@ namespace PowerCam.Tests
             return null;
         }
 
-        // Z5: music: a sound file over 6 minutes is refused with its message; a short one is transcoded, and Save
+        // music: a sound file over 6 minutes is refused with its message; a short one is transcoded, and Save
         // stores it as the project's BGM.mp3.
         [Fact]
         public void MusicRefusesLongFileAndSavesShortOne()
@@ -228,7 +228,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // Z6: a verb with no handler is refused with one message.
+        // A verb with no handler is refused with one message.
         [Fact]
         public void UnknownVerbRefused()
         {
