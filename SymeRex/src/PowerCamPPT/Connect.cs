@@ -18,7 +18,7 @@ namespace PowerCamPPT
     [GuidAttribute("AD265949-28B9-4F45-9552-DF7BC9F91156"), ProgId("PowerCamPPT_v10.Connect")]
     public class Connect : Object, Extensibility.IDTExtensibility2, Microsoft.Office.Core.IRibbonExtensibility
     {
-        private Microsoft.Office.Core.IRibbonUI MoRibbon;
+        private Microsoft.Office.Core.IRibbonUI m_ribbon;
         string CurrSldTitle = "";
 
         // variable for PowerPoint
@@ -246,8 +246,8 @@ namespace PowerCamPPT
                 WriteAbstractAndSave();
                 AfterReocrd();
                 PowerCam.Global.IsRecording = false;
-                if (MoRibbon != null)
-                    MoRibbon.Invalidate();
+                if (m_ribbon != null)
+                    m_ribbon.Invalidate();
                 else if (m_menuPublish2RemoveCameraVideo != null)
                     m_menuPublish2RemoveCameraVideo.Enabled = PowerCam.Global.Fsp.fsVideoExists();
 
@@ -510,7 +510,7 @@ namespace PowerCamPPT
             // "not running".
             try
             {
-                 PpSlideShowState PAss = PresWn.View.State;
+                 PpSlideShowState state = PresWn.View.State;
                 return true;
             }
             catch
@@ -943,13 +943,13 @@ namespace PowerCamPPT
 
         public stdole.IPictureDisp GetImage(IRibbonControl control)
         {
-            stdole.IPictureDisp pic = MatarotHost.ImageToIPicture(SymeRex.Properties.Resources.Rec.ToBitmap());
+            stdole.IPictureDisp pic = PictureConverter.ImageToIPicture(SymeRex.Properties.Resources.Rec.ToBitmap());
             return pic;
         }
 
         public void Ribbon_onLoad(IRibbonUI ribbon)
         {
-            MoRibbon = ribbon;
+            m_ribbon = ribbon;
         }
 
         public bool GetRegisterVisible(IRibbonControl control)
@@ -987,8 +987,6 @@ namespace PowerCamPPT
 
             if (!System.IO.File.Exists(pptPath))
                 return false;
-
-            string pptCam = System.IO.Path.ChangeExtension(pptPath, "ecmx");
 
             return PowerCam.Global.Fsp.fsVideoExists();
         }
@@ -1053,7 +1051,7 @@ namespace PowerCamPPT
                     RegisterPowerCam();
                     // Redraws the Register button so that its visibility follows the new expiry
                     // value.
-                    MoRibbon.InvalidateControl(control.Id);
+                    m_ribbon.InvalidateControl(control.Id);
                     break;
                 case "mnuHelp": Help(); break;
                 case "mnuAbout": About(); break;
@@ -1588,16 +1586,16 @@ namespace PowerCamPPT
             // entries at 0 and 800000 give a first chapter that is too long.
             for (int j = 0; j < PowerCam.Global.Fsp.IndexList.Count; j++)
             {
-                int IndexTmpInt;
+                int nIndexLen;
                 if (j == PowerCam.Global.Fsp.IndexList.Count - 1)
                 {
-                    IndexTmpInt = PowerCam.Global.Fsp.Duration - PowerCam.Global.Fsp.IndexList[j].Pos;
+                    nIndexLen = PowerCam.Global.Fsp.Duration - PowerCam.Global.Fsp.IndexList[j].Pos;
                 }
                 else
                 {
-                    IndexTmpInt = PowerCam.Global.Fsp.IndexList[j + 1].Pos - PowerCam.Global.Fsp.IndexList[j].Pos;
+                    nIndexLen = PowerCam.Global.Fsp.IndexList[j + 1].Pos - PowerCam.Global.Fsp.IndexList[j].Pos;
                 }
-                if (IndexTmpInt > 780000)
+                if (nIndexLen > 780000)
                 { // 780 秒限制
                     if (PowerCam.Global.ProjectFolder != "")
                     {
@@ -2884,16 +2882,16 @@ namespace PowerCamPPT
         private void GetPptTitle()
         {
             string title = "";
-            Slide Syd = null;
+            Slide slide = null;
             for (int i = 1; i <= this.PptApp.ActivePresentation.Slides.Count; i++)
             {
-                Syd = this.PptApp.ActivePresentation.Slides[i];
+                slide = this.PptApp.ActivePresentation.Slides[i];
                 title = "Slide " + i.ToString();
-                if (Syd.Shapes.HasTitle == MsoTriState.msoTrue)
+                if (slide.Shapes.HasTitle == MsoTriState.msoTrue)
                 {
-                    if (Syd.Shapes.Title.HasTextFrame == MsoTriState.msoTrue && Syd.Shapes.Title.TextFrame.HasText == MsoTriState.msoTrue)
+                    if (slide.Shapes.Title.HasTextFrame == MsoTriState.msoTrue && slide.Shapes.Title.TextFrame.HasText == MsoTriState.msoTrue)
                     {
-                        title = Syd.Shapes.Title.TextFrame.TextRange.Text;
+                        title = slide.Shapes.Title.TextFrame.TextRange.Text;
                     }
                 }
                 // Lists every slide with position -1, which marks it as not yet placed. The text

@@ -8,9 +8,9 @@ namespace PowerCamPPT
     /// Reaches AxHost's protected picture conversion, which turns an image into the OLE picture
     /// that the ribbon's getImage callback returns.
     /// </summary>
-    internal class MatarotHost : AxHost
+    internal class PictureConverter : AxHost
     {
-        private MatarotHost() : base("")
+        private PictureConverter() : base("")
         {
         }
 
