@@ -55,7 +55,7 @@ namespace SymeRex
       this.Top = y - _formHeight - 10;
     }
 
-    private void FormViewer_Load(object sender, EventArgs e)
+    private void frmRecStatus_Load(object sender, EventArgs e)
     {
       this.Width = _formWidth;
       this.Height = _formHeight;
@@ -144,7 +144,7 @@ namespace SymeRex
       this.ShowInTaskbar = false;
       this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
       this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmRecStatus_FormClosing);
-      this.Load += new System.EventHandler(this.FormViewer_Load);
+      this.Load += new System.EventHandler(this.frmRecStatus_Load);
       this.ResumeLayout(false);
       this.PerformLayout();
 

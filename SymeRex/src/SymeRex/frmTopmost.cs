@@ -15,9 +15,8 @@ namespace SymeRex
     {
       // A handle of -1 places the window above all non-topmost windows; the flags keep its current
       // size and position.
-      IntPtr rzHwndAfterTopMost = new IntPtr(-1);
       // SWP_NOSIZE | SWP_NOMOVE | SWP_FRAMECHANGED
-      WinApi.SetWindowPos(Handle, rzHwndAfterTopMost, 0, 0, 0, 0, 0x0001u | 0x0002u | 0x0020u);
+      WinApi.SetWindowPos(Handle, WinApi.HWND_TOPMOST, 0, 0, 0, 0, WinApi.SWP_NOSIZE | WinApi.SWP_NOMOVE | 0x0020u);
 
       label1.Top = SystemInformation.PrimaryMonitorSize.Height / 2 - label1.Height / 2;
       label1.Left = SystemInformation.PrimaryMonitorSize.Width / 2 - label1.Width / 2;
