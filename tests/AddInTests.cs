@@ -55,7 +55,7 @@ namespace PowerCam.Tests
             }
         }
 
-        // A1: loading on 2010 puts the record button into the quick-access file and serves the ribbon; on 2003 it
+        // Loading on 2010 puts the record button into the quick-access file and serves the ribbon; on 2003 it
         // adds the toolbar button and the menu. Unloading takes both away again.
         [Fact]
         public void LoadAndUnloadOnBothHostKinds()
@@ -90,7 +90,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A7 (the P-chain): Edit unpacks the presentation's project into a temporary folder, runs the editor on it
+        // Edit unpacks the presentation's project into a temporary folder, runs the editor on it
         // and deletes the folder afterwards.
         [Fact]
         public void EditRunsEditorOnUnpackedProject()
@@ -129,7 +129,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A2: Record on the selected first slide runs the show and records it; each slide change adds a chapter with
+        // Record on the selected first slide runs the show and records it; each slide change adds a chapter with
         // the slide's title, and the show's end saves the media and chapters into the presentation's .ecmx.
         [Fact]
         public void RecordSlideShowIntoProject()
@@ -173,7 +173,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A3, A4, A5: a show started from the host is recorded only with chkAutoRecord=1; with chkShowRecStatus=1 the
+        // A show started from the host is recorded only with chkAutoRecord=1; with chkShowRecStatus=1 the
         // REC clock shows while it records. F12, through the keyboard hook, ends the show and closes the clock, and
         // the recording is saved into the .ecmx.
         [Fact]
@@ -219,7 +219,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A11: MP3 Audio runs zaldaTo.exe (its own process) on the unpacked project; the MP3s appear beside the .ecmx
+        // MP3 Audio runs zaldaTo.exe (its own process) on the unpacked project; the MP3s appear beside the .ecmx
         // and the temporary folder is gone afterwards.
         [Fact]
         public void PublishMp3RunsZaldaTo()
@@ -246,7 +246,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A12: Configure opens the recording options on the presentation's project; the camera size saved there
+        // Configure opens the recording options on the presentation's project; the camera size saved there
         // goes into the registry and the .ecmx beside the presentation.
         [Fact]
         public void ConfigureSavesIntoRegistryAndProject()

@@ -10,7 +10,7 @@ using Xunit;
 namespace PowerCam.Tests
 {
     /// <summary>
-    /// On a trial that ended 31 days after install, the add-in's gates (A2 record, A11 MP4 publish, A16 register)
+    /// On a trial that ended 31 days after install, the add-in's gates (record, MP4 publish, register)
     /// and zaldaTo's own stay closed.
     /// </summary>
     public class TrialGateTests
@@ -31,7 +31,7 @@ namespace PowerCam.Tests
             return trial;
         }
 
-        // A2: Record on an expired trial shows the trial dialog; Register there is refused, and closing the dialog
+        // Record on an expired trial shows the trial dialog; Register there is refused, and closing the dialog
         // records nothing.
         [Fact]
         public void ExpiredTrialRecordsNothing()
@@ -76,7 +76,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A11: MP4 publishing on an expired trial is refused by the add-in before zaldaTo starts, and by zaldaTo
+        // MP4 publishing on an expired trial is refused by the add-in before zaldaTo starts, and by zaldaTo
         // when it is started directly.
         [Fact]
         public void ExpiredTrialPublishesNoMp4()
@@ -109,7 +109,7 @@ namespace PowerCam.Tests
             });
         }
 
-        // A16: Register runs the registration program, which refuses: the copy stays unregistered and no key is
+        // Register runs the registration program, which refuses: the copy stays unregistered and no key is
         // written.
         [Fact]
         public void RegisterIsRefused()
